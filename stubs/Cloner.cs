@@ -27,7 +27,7 @@ namespace UnityEngine
 			}
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-			foreach (Component c in copies) if (c is MonoBehaviour && !c.destroyed) ((MonoBehaviour)c).RunAwake();
+			foreach (Component c in copies) if (c is MonoBehaviour) Host.Wake((MonoBehaviour)c);
 			return (Object)map[original];
 		}
 

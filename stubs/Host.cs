@@ -45,7 +45,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			objects.Clear(); behaviours.Clear(); coroutines.Clear(); toDestroy.Clear();
+			objects.Clear(); behaviours.Clear(); asleep = null; coroutines.Clear(); toDestroy.Clear();
 			resources.Clear(); levels.Clear(); LevelsLoaded.Clear(); LoadRequested = null; loadPending = false;
 			time = 0; frame = 0; Time.deltaTime = 0; Time.timeScale = 1;
 			touches.Clear(); mousePos = Vector3.zero; mouseHeld = frameMouseUp = mouseUp = false;
@@ -56,6 +56,28 @@ namespace UnityEngine
 			Random.rng = new System.Random(0);
 			PlayerPrefs.values.Clear();
 			prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		}
+
+		static List<MonoBehaviour> asleep;
+
+		// Builds a scene: Awake waits until build has returned (inspector fields set), then runs in order.
+		public static void Scene(Action build)
+		{
+			List<MonoBehaviour> outer = asleep;
+			asleep = new List<MonoBehaviour>();
+			try { build(); }
+			finally
+			{
+				List<MonoBehaviour> woken = asleep;
+				asleep = outer;
+				foreach (MonoBehaviour b in woken) Wake(b);
+			}
+		}
+
+		internal static void Wake(MonoBehaviour b)
+		{
+			if (asleep != null) asleep.Add(b);
+			else if (!b.destroyed) b.RunAwake();
 		}
 
 		public static void RegisterLevel(int index, Action build) { levels[index] = build; }
@@ -122,7 +144,7 @@ namespace UnityEngine
 				Application.loadedLevel = index;
 				LevelsLoaded.Add(index);
 				Action build;
-				if (levels.TryGetValue(index, out build)) build();
+				if (levels.TryGetValue(index, out build)) Scene(build);
 			}
 		}
 

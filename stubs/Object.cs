@@ -90,7 +90,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
-			if (c is MonoBehaviour) ((MonoBehaviour)c).RunAwake();
+			if (c is MonoBehaviour) Host.Wake((MonoBehaviour)c);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
