@@ -18,6 +18,7 @@ namespace UnityEngine
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<Component> copies = new List<Component>();
 			GameObject copy = CopyTree(root, null, map, copies);
+			copy.name += "(Clone)";
 			foreach (Component c in copies)
 			{
 				c.Cloned(null);

@@ -52,6 +52,9 @@ namespace UnityEngine
 			keysHeld.Clear(); frameKeysDown.Clear(); keysDown.Clear();
 			deviceOrientation = DeviceOrientation.Unknown; KeyboardText = ""; KeyboardDone = false;
 			Screen.width = 1024; Screen.height = 768; Screen.orientation = ScreenOrientation.LandscapeLeft;
+			iPhoneKeyboard.autorotateToPortrait = iPhoneKeyboard.autorotateToPortraitUpsideDown = true;
+			iPhoneKeyboard.autorotateToLandscapeLeft = iPhoneKeyboard.autorotateToLandscapeRight = true;
+			RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
 			Application.loadedLevel = 0;
 			Random.rng = new System.Random(0);
 			PlayerPrefs.values.Clear();
@@ -81,7 +84,22 @@ namespace UnityEngine
 		}
 
 		public static void RegisterLevel(int index, Action build) { levels[index] = build; }
-		public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
+		// A registered prefab (GameObject or component) leaves the scene: it is an asset only copied by Instantiate.
+		public static void RegisterResource(string path, Object asset)
+		{
+			resources[path] = asset;
+			GameObject go = asset is Component ? ((Component)asset).gameObject : asset as GameObject;
+			if (go != null) MakeAsset(go.transform);
+		}
+
+		internal static void MakeAsset(Transform t)
+		{
+			objects.Remove(t.gameObject);
+			behaviours.RemoveAll(b => b.go == t.gameObject);
+			if (asleep != null) asleep.RemoveAll(b => b.go == t.gameObject);
+			coroutines.RemoveAll(c => c.owner.go == t.gameObject);
+			foreach (Transform child in t.children) MakeAsset(child);
+		}
 
 		public static void TouchDown(int fingerId, Vector2 pos) { touches.Add(new Touch { fingerId = fingerId, position = pos }); }
 		public static void TouchMove(int fingerId, Vector2 pos)

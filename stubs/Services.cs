@@ -109,6 +109,7 @@ namespace UnityEngine
 			if (Host.resources.TryGetValue(path, out o)) return o;
 			o = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Texture) : type);
 			o.name = path.Substring(path.LastIndexOf('/') + 1);
+			if (o is GameObject) Host.MakeAsset(((GameObject)o).transform);
 			return o;
 		}
 	}
