@@ -16,6 +16,7 @@ public class TitleTests
         var fader = new GameObject("fader");
         var title = fader.AddComponent<TitleAnimation>();
         title.myRenderer = fader.AddComponent<Renderer>();
+        title.myRenderer.enabled = false;
         title.idleTime = 0.5f;
         title.fadeType = true;
         title.startingAlpha = 0;
