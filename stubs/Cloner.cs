@@ -21,7 +21,7 @@ namespace UnityEngine
 			copy.name += "(Clone)";
 			foreach (Component c in copies)
 			{
-				c.Cloned(null);
+				c.Cloned();
 				for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						f.SetValue(c, Remap(f.GetValue(c), map));
@@ -76,7 +76,7 @@ namespace UnityEngine
 				foreach (object o in (IList)v) l.Add(Remap(o, map));
 				return l;
 			}
-			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type))
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type))
 			{
 				object n = memberwiseClone.Invoke(v, null);
 				map[v] = n;

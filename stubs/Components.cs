@@ -34,7 +34,7 @@ namespace UnityEngine
 			get { if (!own) { shared = new Material(shared ?? new Material()); own = true; } return shared; }
 			set { shared = value; own = true; }
 		}
-		internal override void Cloned(Dictionary<Object, Object> map) { own = false; }
+		internal override void Cloned() { own = false; }
 	}
 
 	public class TextMesh : Component
@@ -90,20 +90,30 @@ namespace UnityEngine
 		public static implicit operator bool(AnimationState s) { return s != null; }
 		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 
+		float fadeTo, fadeSpeed;
+		internal void Fade(float to, float seconds) { fadeTo = to; fadeSpeed = seconds > 0 ? 1 / seconds : 0; if (fadeSpeed == 0) weight = to; }
+		internal void Stop() { enabled = false; time = 0; weight = 0; fadeSpeed = 0; }
+		internal void Start() { if (!enabled) { time = 0; enabled = true; } }
+
+		// A looping state's time keeps growing (normalizedTime past 1), as the engine's does.
 		internal void Advance(float dt)
 		{
 			if (!enabled) return;
+			if (fadeSpeed > 0)
+			{
+				weight = weight < fadeTo ? Math.Min(fadeTo, weight + fadeSpeed * dt) : Math.Max(fadeTo, weight - fadeSpeed * dt);
+				if (weight == fadeTo) { fadeSpeed = 0; if (fadeTo == 0) { Stop(); return; } }
+			}
 			time += dt * speed;
 			if (time < length && time >= 0) return;
 			if (wrapMode == WrapMode.ClampForever) time = Mathf.Clamp(time, 0, length);
-			else if (wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong) { enabled = false; time = 0; }
+			else if (wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong) Stop();
 		}
 	}
 
 	public class Animation : Behaviour
 	{
 		List<AnimationState> states = new List<AnimationState>();
-		AnimationClip clip;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public bool isPlaying { get { return states.Any(s => s.enabled); } }
@@ -113,7 +123,6 @@ namespace UnityEngine
 			AnimationState s = this[newName];
 			if (s == null) states.Add(s = new AnimationState { name = newName });
 			s.clip = clip;
-			if (this.clip == null) this.clip = clip;
 		}
 
 		// Playing stops the other states on its layer; a state already playing is not rewound.
@@ -121,20 +130,29 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
-			foreach (AnimationState o in states) if (o != s && o.layer == s.layer) { o.enabled = false; o.time = 0; }
-			if (!s.enabled) s.time = 0;
-			s.enabled = true;
-			s.weight = 1;
+			foreach (AnimationState o in states) if (o != s && o.layer == s.layer) o.Stop();
+			s.Start();
+			s.Fade(1, 0);
 			return true;
 		}
-		public bool Play() { AnimationState s = states.FirstOrDefault(x => x.clip == clip); return s != null && Play(s.name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
+		public bool Play() { return states.Count > 0 && Play(states[0].name); }
+
+		// Fades the state in and the others on its layer out over fadeLength seconds.
+		public void CrossFade(string name, float fadeLength)
+		{
+			AnimationState s = this[name];
+			if (s == null) return;
+			foreach (AnimationState o in states) if (o != s && o.layer == s.layer && o.enabled) o.Fade(0, fadeLength);
+			if (!s.enabled) s.weight = 0;
+			s.Start();
+			s.Fade(1, fadeLength);
+		}
+		public void Stop() { foreach (AnimationState s in states) s.Stop(); }
+		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 
 		internal void Advance(float dt) { foreach (AnimationState s in states) s.Advance(dt); }
 
-		internal override void Cloned(Dictionary<Object, Object> map)
+		internal override void Cloned()
 		{
 			states = states.Select(s => s.Copy()).ToList();
 		}
