@@ -6,8 +6,8 @@ using Boo.Lang.Runtime;
 
 public partial class MenuBrain : MonoBehaviour
 {
-	// Use this for initialization
-	public virtual IEnumerator Start()
+	// Repeats loadExistingGame under a name the engine does not call, so it never runs by itself.
+	public virtual IEnumerator loadStart()
 	{
 		DB.freshBoot = false;
 		DB.load();
@@ -46,8 +46,8 @@ public partial class MenuBrain : MonoBehaviour
 		intro = 1;
 	}
 
-	// Update is called once per frame
-	public virtual IEnumerator Update()
+	// Save-slot screen (activeMenu 6), started each frame by Update.
+	public virtual IEnumerator SaveTouchControls()
 	{
 		if (cameraTransform.position.x != 40)
 		{
@@ -371,6 +371,7 @@ public partial class MenuBrain : MonoBehaviour
 			}
 			keyboard.text = replacementString;
 		}
+		if (keyboard != null) keyBoardInput = keyboard.text;
 		//RESET THE TOUCH STATE TO BE ZERO IF WE DETECT THE FINGER LIFT
 		if (touchReleaseCheck == 0)
 		{

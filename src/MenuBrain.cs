@@ -331,14 +331,14 @@ public partial class MenuBrain : MonoBehaviour
 				// running next to the ones started later, and they all share fields such as
 				// tempTransform.
 				if(activeMenu == 0) StartCoroutine(mainInput());
-				else if(activeMenu == 1) StartCoroutine(inventoryInput());
-				else if(activeMenu == 2) StartCoroutine(storeInput());
-				else if(activeMenu == 3) StartCoroutine(skillsInput());
-				else if(activeMenu == 4) StartCoroutine(tavernInput());
-				else if(activeMenu == 5) StartCoroutine(mapInput());
-				else if(activeMenu == 6) StartCoroutine(loadInput());
+				else if(activeMenu == 1) StartCoroutine(InventoryMenu());
+				else if(activeMenu == 2) StartCoroutine(new br(this).GetEnumerator());
+				else if(activeMenu == 3) StartCoroutine(Page1Process());
+				else if(activeMenu == 4) StartCoroutine(Page2Process());
+				else if(activeMenu == 5) StartCoroutine(MapTouchControls());
+				else if(activeMenu == 6) StartCoroutine(SaveTouchControls());
 				else if(activeMenu == 7) introSequence();
-				else if(activeMenu == 8) StartCoroutine(keepInput());
+				else if(activeMenu == 8) StartCoroutine(PartyTouchControls());
 				else if(activeMenu == 9) tutorialInput();
 				// Volume falls by one unit per second while audioFade is set.
 				if(audioFade)	BGMusic.volume = BGMusic.volume - Time.deltaTime;
@@ -408,7 +408,7 @@ public partial class MenuBrain : MonoBehaviour
 																				litLines[i].material.color = Color.white;
 																				litSticks[i].position = new Vector3(-2, 9, -3);
 																				seekOutItems(DB.partyDB[DB.party[i]].characterClass);
-																				refreshItems();
+																				UpdateInventory();
 																		}
 																}
 														}
@@ -909,7 +909,7 @@ public partial class MenuBrain : MonoBehaviour
 																				moveSkillLongDistance(selectedPlayer, i, 0);
 																				swapSkillStuff(i, selectedPlayer, 0);
 																				swapSkillStuff(selectedPlayer, i, 0);
-																				refreshStats();
+																				UpdateInventory();
 																				redSquares[selectedPlayer].position = new Vector3(-44, redSquares[selectedPlayer].position.y, -6);
 																				// The red square is placed at the portrait, 2 units
 																				// lower on z.
@@ -927,7 +927,7 @@ public partial class MenuBrain : MonoBehaviour
 																				moveSkillLongDistance(selectedPlayer, i, 1);
 																				swapSkillStuff(i, selectedPlayer, 1);
 																				swapSkillStuff(selectedPlayer, i, 1);
-																				refreshStats();
+																				UpdateInventory();
 																				redSquares[selectedPlayer].position = new Vector3(-44, redSquares[selectedPlayer].position.y, -6);
 																				redSquares[i].position = portraitButtons[i].position;
 																				redSquares[i].position = new Vector3(redSquares[i].position.x, redSquares[i].position.y, redSquares[i].position.z - 2);
@@ -1171,25 +1171,37 @@ public partial class MenuBrain : MonoBehaviour
 												// A filled slot is loaded. An empty one starts a new
 												// game in that slot.
 												if(DB.saveData[0].empty == false) {
-														softLoadFromSlot(0);
+														DB.whichSaveSlot = 1;
+														StartCoroutine(loadExistingGame());
 														currentMap = DB.currentMap;
 														fadeOutLoadScreen.idleTime = 0.1f;
 														menuBGM();
-												} else newGame(0);
+												} else {
+														DB.whichSaveSlot = 1;
+														StartCoroutine(startNewGame());
+												}
 										} else if(tempTransform.name == name2Transform.name) {
 												if(DB.saveData[1].empty == false) {
-														softLoadFromSlot(1);
+														DB.whichSaveSlot = 2;
+														StartCoroutine(loadExistingGame());
 														currentMap = DB.currentMap;
 														fadeOutLoadScreen.idleTime = 0.1f;
 														menuBGM();
-												} else newGame(1);
+												} else {
+														DB.whichSaveSlot = 2;
+														StartCoroutine(startNewGame());
+												}
 										} else if(tempTransform.name == name3Transform.name) {
 												if(DB.saveData[2].empty == false) {
-														softLoadFromSlot(2);
+														DB.whichSaveSlot = 3;
+														StartCoroutine(loadExistingGame());
 														currentMap = DB.currentMap;
 														fadeOutLoadScreen.idleTime = 0.1f;
 														menuBGM();
-												} else newGame(2);
+												} else {
+														DB.whichSaveSlot = 3;
+														StartCoroutine(startNewGame());
+												}
 										}
 								}
 						} else {
@@ -1328,5 +1340,142 @@ public partial class MenuBrain : MonoBehaviour
 				}
 				// As in mainInput, a frame with no contact re-arms the next tap.
 				if(touchReleaseCheck == 0) touchState = 0;
+		}
+
+		/// <summary>
+		/// Members the older handlers above call. Leaving the armory or merchant hides the
+		/// character sheet models.
+		/// </summary>
+		public virtual void exitCharacterCloseup() {
+				for(int i = 0; i < characterSheetModels.Length; i++) SetPositionY(characterSheetModels[i], 5);
+		}
+
+		/// <summary>
+		/// Swaps the members at two party positions and redraws the portraits.
+		/// </summary>
+		public virtual void shuffleCharacterToPosition(int from, int to) {
+				int member = DB.party[to];
+				DB.party[to] = DB.party[from];
+				DB.party[from] = member;
+				UpdatePartyPortraits();
+		}
+
+		/// <summary>
+		/// Drops a picked-up item back into its slot: the held icon is parked at y 5.
+		/// </summary>
+		public virtual void returnItemToRestingPosition(int slot) {
+				if(pickedUpSlot == slot) pickedUpSlot = -1;
+				SetPositionY(heldIcon, 5);
+				UpdateInventory();
+		}
+
+		public virtual void refreshCharacterSheet() {
+				clearDescriptionBox();
+				SetPositionY(select, 5);
+		}
+
+		/// <summary>
+		/// Dims all four portrait lines and parks their sticks at y 5.
+		/// </summary>
+		public virtual void unlitPortraitButtons() {
+				for(int i = 0; i < 4; i++) {
+						litLines[i].material.color = new Color(0.25f, 0.25f, 0.25f);
+						SetPositionY(litSticks[i], 5);
+				}
+		}
+
+		/// <summary>
+		/// Puts a red square on each bag item the given class (1-based) cannot use.
+		/// </summary>
+		public virtual void seekOutItems(int characterClass) {
+				for(int x = 0; x < 20; x++) {
+						if(DB.inventory[x] != -1 && !DB.itemDB[DB.inventory[x]].usableBy[characterClass - 1]) redSquares[x].position = inventoryIcons[x].transform.position;
+						else SetPositionY(redSquares[x], 5);
+				}
+		}
+
+		/// <summary>
+		/// The number in the upgrade price text, which reads ": N".
+		/// </summary>
+		public virtual int upgradeStringNumber() {
+				return int.Parse(priceText.myText.Substring(2));
+		}
+
+		/// <summary>
+		/// Prints an item's name, description, power and price. whichPlayer 99999 means
+		/// whichSlot is an item id rather than a bag slot.
+		/// </summary>
+		public virtual void updateIconText(int whichSlot, int whichPlayer) {
+				int item = whichPlayer == 99999 ? whichSlot : DB.inventory[whichSlot];
+				itemNameText.Printout(DB.itemDB[item].itemName);
+				itemDescText.Printout(DB.itemDB[item].description);
+				itemPowerText.Printout("" + DB.itemDB[item].power);
+				priceText.Printout("" + DB.itemDB[item].sellPrice);
+		}
+
+		/// <summary>
+		/// Swaps the bag slot picked up with the drop target.
+		/// </summary>
+		public virtual void swapItems(int from, int mode) {
+				tempValue = DB.inventory[whichSlotToDrop];
+				DB.inventory[whichSlotToDrop] = DB.inventory[from];
+				DB.inventory[from] = tempValue;
+				whichSlotToDrop = -1;
+				UpdateInventory();
+		}
+
+		public virtual void randomItemPickupSound() {
+				sounds[Random.Range(0, 3)].Play();
+		}
+
+		/// <summary>
+		/// Moves a member's skill icon (which 0 or 1) to the skill position stored for it.
+		/// </summary>
+		public virtual void moveSkillLongDistance(int member, int other, int which) {
+				if(which == 0) skillIcons[member * 2].transform.position = new Vector3(DB.partyDB[DB.party[member]].skill1X, DB.partyDB[DB.party[member]].skill1Y, skillIcons[member * 2].transform.position.z);
+				else skillIcons[member * 2 + 1].transform.position = new Vector3(DB.partyDB[DB.party[member]].skill2X, DB.partyDB[DB.party[member]].skill2Y, skillIcons[member * 2 + 1].transform.position.z);
+		}
+
+		/// <summary>
+		/// Redraws a member's skill icon (which 0 or 1) from the ability it holds.
+		/// </summary>
+		public virtual void swapSkillStuff(int member, int other, int which) {
+				skillIcons[member * 2 + which].material.mainTexture = (Texture)Resources.Load(DB.powerDB[DB.partyDB[DB.party[member]].characterClass - 1].whichPower[DB.partyDB[DB.party[member]].abilities[which + 1] - 1].icon);
+		}
+
+		/// <summary>
+		/// Starts the selected level, as the map screen does on release of the battle button.
+		/// </summary>
+		public virtual void battleStart() {
+				DB.save();
+				DB.currentMap = currentMap;
+				DB.whichLevel = whichSlotSelected;
+				DB.transferLevel = 2;
+				Application.LoadLevel(3);
+		}
+
+		/// <summary>
+		/// Selects the level optionsTables[9] points at and shows its name and description.
+		/// </summary>
+		public virtual void levelGetSet() {
+				whichSlotSelected = DB.optionsTables[9];
+				levelNameText.Printout(DB.levelDB[currentMap].whichLevel[whichSlotSelected].levelName);
+				levelDescText.Printout(DB.levelDB[currentMap].whichLevel[whichSlotSelected].description);
+		}
+
+		/// <summary>
+		/// Puts the first item of that level's loot table into the first empty bag slot.
+		/// </summary>
+		public virtual void itemGetSet() {
+				for(int x = 0; x < 20; x++) {
+						if(DB.inventory[x] == -1) {
+								DB.inventory[x] = DB.lootTables[DB.levelDB[currentMap].whichLevel[DB.optionsTables[9]].lootTable].tableContents[0];
+								x = 20;
+						}
+				}
+		}
+
+		public virtual void menuBGM() {
+				if(DB.musicEnabled) BGMusic.Play();
 		}
 }

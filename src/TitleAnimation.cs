@@ -12,6 +12,19 @@ public class TitleAnimation : MonoBehaviour
     public bool destroyMe;
     public Renderer myRenderer;
 
+    /// <summary>
+    /// Cuts the fade short: the wait ends and alpha jumps to the fade's end value, so the next
+    /// Update finishes as a completed fade does.
+    /// </summary>
+    public void cancel()
+    {
+        idleTime = 0;
+        Color renderColor = myRenderer.material.color;
+        renderColor.a = fadeType ? 1 : 0;
+        myRenderer.material.color = renderColor;
+        myRenderer.enabled = true;
+    }
+
     void Update()
     {
         // Counts idleTime down first. The frame it reaches zero, the renderer shows at
