@@ -371,7 +371,6 @@ public partial class MenuBrain : MonoBehaviour
 			}
 			keyboard.text = replacementString;
 		}
-		if (keyboard != null) keyBoardInput = keyboard.text;
 		//RESET THE TOUCH STATE TO BE ZERO IF WE DETECT THE FINGER LIFT
 		if (touchReleaseCheck == 0)
 		{

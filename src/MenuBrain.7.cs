@@ -660,6 +660,10 @@ public partial class MenuBrain : MonoBehaviour
 
             internal MenuBrain mj;
             public bu(MenuBrain self_) { mj = self_; }
+
+            // Steps the coroutine this is a compiled copy of.
+            internal System.Collections.IEnumerator mk;
+            public override bool MoveNext() { if (mk == null) mk = mj.Page1Process(); return mk.MoveNext() && Yield(2, mk.Current as UnityEngine.WaitForSeconds); }
         }
     }
 }

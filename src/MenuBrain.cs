@@ -156,7 +156,8 @@ public partial class MenuBrain : MonoBehaviour
 		int theFingerId;
 		Touch touch;
 		iPhoneKeyboard keyboard;
-		string keyBoardInput;
+		// The name field opens empty.
+		string keyBoardInput = "";
 		bool weAreTyping;
 		public TitleAnimation fadeOutLoadScreen;
 		public TitleAnimation fadeInMainMenu;
