@@ -3414,4 +3414,38 @@ public class MotherBrain : MonoBehaviour
 			}
 		}
 	}
+
+	
+	// Used by the boss deaths in EnemyScript.
+	public GameObject[] enemyPrefabs;
+	public ParticleBurst[] particleBursts;
+	public int fightNumber;
+	public BattleStage currentStage;
+	
+	/// <summary>
+	/// Brings a parked copy of enemy type whichType (1-based) onto the field at where. Nothing
+	/// happens when all 6 copies are busy.
+	/// </summary>
+	public virtual void spawnEnemy(int whichType, Vector3 where)
+	{
+		for(var i = (whichType - 1) * 6; i < whichType * 6; i++)
+		{
+			if(enemyScripts[i] && enemyScripts[i].myTransform.position.x == 10 && enemyScripts[i].spawn())
+			{
+				enemyScripts[i].myTransform.position = where;
+				activeEnemies++;
+				i = whichType * 6;
+			}
+		}
+	}
+	
+	/// <summary>
+	/// The ending after the last fight: the victory sequence.
+	/// </summary>
+	public virtual IEnumerator theEnd()
+	{
+		yield return new WaitForSeconds(3);
+		if(!levelComplete)
+			StartCoroutine(levelCompleteSequence());
+	}
 }

@@ -261,7 +261,7 @@ public partial class PartyMember : MonoBehaviour {
 				}	
 				// Performing an attack
 				else if(actionTimer >= primaryActionCooldown && basicAction.weight <= 0 && Vector3.Distance(myTransform.position, movementTarget) > .75f) myAnimation.CrossFade("idle", 0.3f);
-				else if(actionTimer >= primaryActionCooldown) StartCoroutine(meleeAttack());
+				else if(actionTimer >= primaryActionCooldown) StartCoroutine(basicMelee(movementTarget));
 				else if(run.weight > 0) myAnimation.CrossFade("idle", 0.3f);
 				
 				
@@ -486,7 +486,7 @@ public partial class PartyMember : MonoBehaviour {
 					myTransform.position = myTransform.position + moveVector*pounceSpeed*Time.deltaTime;
 					pounceTimer -= Time.deltaTime;
 					
-					if(pounceTimer <= 0) StartCoroutine(pounceAttack());
+					if(pounceTimer <= 0) StartCoroutine(pounce());
 				}
 			}
 		}
@@ -693,7 +693,7 @@ public partial class PartyMember : MonoBehaviour {
 					}
 				}
 			}
-			else StartCoroutine(die());
+			else StartCoroutine(deathSequence());
 		}
 	}
 	

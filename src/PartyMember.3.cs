@@ -331,63 +331,7 @@ public partial class PartyMember : MonoBehaviour {
 		myRenderer.material.color=new Color(0.55f, 0.55f, 0.55f);
 	}
 	/// <summary>
-	/// Plays the cast animation only on a living target. The effect is applied after 0.23 s, and
-	/// only if the AI is still in state 2 and the target is still alive at that moment. A target
-	/// that died during the wait sends this member back to idle.
-	/// </summary>
-	public IEnumerator castHeal(Transform healTarget){
-		if(healTarget) {
-			tempAllyScript=(PartyMember)healTarget.GetComponent("PartyMember");	
-			if(tempAllyScript.health > 0){
-				myAnimation.Stop("cast");
-				myAnimation.Play("cast");
-				actionTimer = 0;
-			}
-			yield return new WaitForSeconds(0.23f);
-			tempAllyScript=(PartyMember)healTarget.GetComponent("PartyMember");	
-			if((AIState == 2) && (tempAllyScript.health > 0)){			
-				tempAllyScript.buffs[14] = motherBrain.buffDurations[14];
-				// passives[0] decides which stat gets the 1.5x share. With power 10, the value 1
-				// gives power 15 and armor 10, and -1 gives the reverse.
-				if(passives[0] == 1){
-					tempAllyScript.bardBuffPower = (int)(power*1.5f);
-					tempAllyScript.bardBuffArmor = (int)power;
-				} else if(passives[0] == -1){
-					tempAllyScript.bardBuffPower = (int)power;
-					tempAllyScript.bardBuffArmor = (int)(power*1.5f);
-				} else{
-					tempAllyScript.bardBuffPower = (int)power;
-					tempAllyScript.bardBuffArmor = (int)power;
-				}
-				if(passives[2] != 0) tempAllyScript.buffs[18] = motherBrain.buffDurations[18];
-				if(passives[3] == 1) tempAllyScript.buffs[22] = motherBrain.buffDurations[22];
-				myEffects[0].activate(healTarget.position, healTarget);
-				mySounds[0].Play();
-				tempAllyScript.colorSpeed=0.7f;	
-				tempAllyScript.activateColors();
-				// Sets red to 0.4 and blue to 0.5 on the target. activateColors then fades both
-				// back to 0.25.
-				float newTempR = 0.4f;
-				Color tempAlpha = tempAllyScript.myRenderer.material.color;
-				tempAlpha.r=newTempR;
-				tempAllyScript.myRenderer.material.color=tempAlpha;
-				float newTempG = 0.5f;
-				Color tempAlpha2 = tempAllyScript.myRenderer.material.color;
-				tempAlpha2.b=newTempG;
-				tempAllyScript.myRenderer.material.color=tempAlpha2;
-			} else if((AIState == 2) && (tempAllyScript.health <= 0)){
-				AIState=0;
-				myAnimation.CrossFade("idle", 0.25f);
-				myTarget=null;
-			}
-		} else {
-			AIState=0;
-			myTarget=null;
-			myAnimation.Play("idle");
-		}
-	}
-	/// <summary>
-	/// Does the same as castHeal, but GetComponent is called before the null check, so buffTarget
+	/// Casts the bard buff on an ally. GetComponent is called before the null check, so buffTarget
 	/// itself must not be null.
 	/// </summary>
 	public IEnumerator castBardBuff(Transform buffTarget){
