@@ -266,7 +266,7 @@ public partial class PartyMember : MonoBehaviour {
 				
 				
 				// Reset
-				if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime < .85f)
+				if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime >= .85f)
 					myAnimation.CrossFade("idle", 0.15f);
 				
 				// -------- END MARTIAL AI CODE -------
@@ -304,7 +304,7 @@ public partial class PartyMember : MonoBehaviour {
 					if(actionTimer >= primaryActionCooldown) StartCoroutine(castFireball(myTarget));
 					
 					// Reset
-					if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime < .85f)
+					if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime >= .85f)
 						myAnimation.CrossFade("idle", 0.15f);
 				}
 				else {
