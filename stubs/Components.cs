@@ -96,7 +96,7 @@ namespace UnityEngine
 			time += dt * speed;
 			if (time < length && time >= 0) return;
 			if (wrapMode == WrapMode.ClampForever) time = Mathf.Clamp(time, 0, length);
-			else if (wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong) { enabled = false; time = 0; }
+			else if (wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong) { enabled = false; time = 0; weight = 0; }
 		}
 	}
 
@@ -116,12 +116,13 @@ namespace UnityEngine
 			if (this.clip == null) this.clip = clip;
 		}
 
-		// Playing stops the other states on its layer; a state already playing is not rewound.
+		// Playing stops the other states on its layer; a state already playing is not rewound. A state
+		// that stops or ends has weight 0, a playing one 1.
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
-			foreach (AnimationState o in states) if (o != s && o.layer == s.layer) { o.enabled = false; o.time = 0; }
+			foreach (AnimationState o in states) if (o != s && o.layer == s.layer) { o.enabled = false; o.time = 0; o.weight = 0; }
 			if (!s.enabled) s.time = 0;
 			s.enabled = true;
 			s.weight = 1;
@@ -129,8 +130,8 @@ namespace UnityEngine
 		}
 		public bool Play() { AnimationState s = states.FirstOrDefault(x => x.clip == clip); return s != null && Play(s.name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
+		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; s.weight = 0; } }
+		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; s.weight = 0; } }
 
 		internal void Advance(float dt) { foreach (AnimationState s in states) s.Advance(dt); }
 
