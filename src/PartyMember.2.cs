@@ -261,12 +261,12 @@ public partial class PartyMember : MonoBehaviour {
 				}	
 				// Performing an attack
 				else if(actionTimer >= primaryActionCooldown && basicAction.weight <= 0 && Vector3.Distance(myTransform.position, movementTarget) > .75f) myAnimation.CrossFade("idle", 0.3f);
-				else if(actionTimer >= primaryActionCooldown) StartCoroutine(meleeAttack());
+				else if(actionTimer >= primaryActionCooldown) StartCoroutine(basicMelee(movementTarget));
 				else if(run.weight > 0) myAnimation.CrossFade("idle", 0.3f);
 				
 				
 				// Reset
-				if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime < .85f)
+				if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime >= .85f)
 					myAnimation.CrossFade("idle", 0.15f);
 				
 				// -------- END MARTIAL AI CODE -------
@@ -304,7 +304,7 @@ public partial class PartyMember : MonoBehaviour {
 					if(actionTimer >= primaryActionCooldown) StartCoroutine(castFireball(myTarget));
 					
 					// Reset
-					if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime < .85f)
+					if(basicAction.normalizedTime >= .85f || specialAction.normalizedTime >= .85f)
 						myAnimation.CrossFade("idle", 0.15f);
 				}
 				else {
@@ -486,7 +486,7 @@ public partial class PartyMember : MonoBehaviour {
 					myTransform.position = myTransform.position + moveVector*pounceSpeed*Time.deltaTime;
 					pounceTimer -= Time.deltaTime;
 					
-					if(pounceTimer <= 0) StartCoroutine(pounceAttack());
+					if(pounceTimer <= 0) StartCoroutine(pounce());
 				}
 			}
 		}
@@ -693,7 +693,7 @@ public partial class PartyMember : MonoBehaviour {
 					}
 				}
 			}
-			else StartCoroutine(die());
+			else StartCoroutine(deathSequence());
 		}
 	}
 	

@@ -125,7 +125,8 @@ namespace UnityEngine
 			s.clip = clip;
 		}
 
-		// Playing stops the other states on its layer; a state already playing is not rewound.
+		// Playing stops the other states on its layer; a state already playing is not rewound. A state
+		// that stops or ends has weight 0, a playing one 1.
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
