@@ -239,6 +239,7 @@ public partial class EnemyScript : MonoBehaviour {
 		myEffects[1].myRenderer.material.color = myRenderer.material.color;
 		myTransform.gameObject.layer = 11;
 		colorSpeed = 1;
+		StartCoroutine(returnToPool());
 	}//die
 	
 	/// <summary>
@@ -284,6 +285,7 @@ public partial class EnemyScript : MonoBehaviour {
 		myEffects[1].myRenderer.material.color = myRenderer.material.color;
 		myTransform.gameObject.layer = 11;
 		colorSpeed = 1;
+		StartCoroutine(returnToPool());
 	}
 	
 	public virtual IEnumerator goblinBossDeath() {
@@ -320,6 +322,8 @@ public partial class EnemyScript : MonoBehaviour {
 					g = Instantiate(motherBrain.enemyPrefabs[5], myTransform.position, new Quaternion(0, 0.7f, 0, 0.7f)) as GameObject;
 					g.GetComponent<EnemyScript>().motherBrain = motherBrain;
 					g.GetComponent<EnemyScript>().spawningStyle = 0;
+					g.GetComponent<EnemyScript>().initialize();
+					motherBrain.activeEnemies++;
 					motherBrain.enemyScripts.Unshift(g.GetComponent<EnemyScript>());
 					setLocalScaleX(g.transform, myTransform.localScale.x);
 					RenderSettings.ambientLight = new Color(1f, 1f, 1f, 1f);
@@ -349,6 +353,7 @@ public partial class EnemyScript : MonoBehaviour {
 		myEffects[1].myRenderer.material.color = myRenderer.material.color;
 		myTransform.gameObject.layer = 11;
 		colorSpeed = 1;
+		StartCoroutine(returnToPool());
 	}
 	
 	public virtual IEnumerator lichBossDeath() {
@@ -385,6 +390,7 @@ public partial class EnemyScript : MonoBehaviour {
 		myEffects[1].myRenderer.material.color = myRenderer.material.color;
 		myTransform.gameObject.layer = 11;
 		colorSpeed = 1;
+		StartCoroutine(returnToPool());
 	}
 	
 	public virtual IEnumerator spiderBossDeath() {
@@ -421,6 +427,7 @@ public partial class EnemyScript : MonoBehaviour {
 		myEffects[1].myRenderer.material.color = myRenderer.material.color;
 		myTransform.gameObject.layer = 11;
 		colorSpeed = 1;
+		StartCoroutine(returnToPool());
 	}
 
 	/// <summary>

@@ -3419,7 +3419,8 @@ public class MotherBrain : MonoBehaviour
 	// Used by the boss deaths in EnemyScript.
 	public GameObject[] enemyPrefabs;
 	public ParticleBurst[] particleBursts;
-	public int fightNumber;
+	// The final fight is level 11 (see the final boss check in levelCompleteSequence).
+	public int fightNumber { get { return DB.whichLevel; } }
 	public BattleStage currentStage;
 	
 	/// <summary>
