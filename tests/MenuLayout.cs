@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The menu scene for tests. Each object a MenuBrain inspector field holds is made and named after
-/// the field (arrays: field0, field1...; an xAnim or xRenderer field sits on x's object), except
+/// the field (arrays: field0, field1..., field2_0 after a digit; an xAnim or xRenderer field sits on x's object), except
 /// those the code finds by name: menu_saveslotN, deleteN, music and sound (the save screen's
 /// renderers) and the keep's PartyButtonN. The town's buildings, one "exit" + screen name per menu
 /// and the warning's okay/cancel are added. Every screen sits at the camera x its menu moves to,
@@ -78,8 +78,30 @@ public class MenuLayout
 		for (int i = 0; i < 6; i++) Brain.dialogStrings[i] = "dialog" + i;
 		Brain.tutorialText.parent = Camera.transform;
 		Brain.tutorialText.localPosition = new Vector3(0, 10, 5);
-		foreach (string window in new[] { "warningScreen", "upgradeWindow", "vendorWindow", "hireScreen" })
-			this[window].position = new Vector3(0, 7, 0);
+		// The armory's, merchant's and tavern's windows over their screens, each with its okay and cancel.
+		string[] windows = { "upgradeWindow", "armory", "vendorWindow", "merchant", "hireScreen", "tavern" };
+		for (int i = 0; i < windows.Length; i += 2)
+		{
+			Transform w = this[windows[i]];
+			w.position = new Vector3(Screens[windows[i + 1]], 7, 0);
+			Button(windows[i] + "Okay", Okay, w.position + new Vector3(-2, -3, -1)).parent = w;
+			Button(windows[i] + "Cancel", Cancel, w.position + new Vector3(2, -3, -1)).parent = w;
+		}
+		// The upgrade, sell/buy and battle buttons on upgradeMask, hidden as the code hides them; the
+		// tavern's arrows and hire button on partyMask under the animation they play.
+		Place(Brain.upgradeButton, new Vector3(Screens["armory"] + 3, 5, 0), Upgrade);
+		Place(Brain.vendorButton, new Vector3(Screens["merchant"] + 3, 5, 0), Upgrade);
+		Place(Brain.battleButton, new Vector3(Screens["map"] + 3, 8, 0), Upgrade);
+		Transform recruit = Make("recruitButtons", new Vector3(Screens["tavern"], -4.5f, 0));
+		Animation recruitAnim = recruit.gameObject.AddComponent<Animation>();
+		foreach (string clip in new[] { "idle", "right", "hire" }) Clip(recruitAnim, clip);
+		string[] recruitButtons = { "leftArrow", "rightArrow", "hireButton" };
+		for (int i = 0; i < 3; i++)
+		{
+			Transform b = Make(recruitButtons[i], new Vector3(Screens["tavern"] - 3 + 2 * i, -4.5f, 0));
+			Place(b, b.position, Party);
+			b.parent = recruit;
+		}
 		foreach (string clip in new[] { "run", "idle", "select" }) Clip(Brain.narratorAnim, clip);
 		Clip(Brain.vendorWindowAnim, "Action");
 
@@ -120,7 +142,7 @@ public class MenuLayout
 		if (field == "saveSlotRenderers") return "menu_saveslot" + (i + 1);
 		if (field == "deleteRenderers") return "delete" + (i + 1);
 		if (field == "portraitButtons3") return "PartyButton" + (i + 1);
-		return field + i;
+		return field + (char.IsDigit(field[field.Length - 1]) ? "_" : "") + i;
 	}
 
 	object Part(string name, Type t)
@@ -206,6 +228,19 @@ public class MenuLayout
 	{
 		Host.MouseDown(at);
 		Host.Frame();
+		Host.MouseUp();
+		Host.Frame();
+	}
+
+	/// <summary>
+	/// A mouse drag from one object to another: press, move past the drag threshold, release.
+	/// </summary>
+	public void Drag(Transform from, Transform to)
+	{
+		Host.MouseDown(Camera.WorldToScreenPoint(from.position));
+		Host.Frame();
+		Host.MouseMove(Camera.WorldToScreenPoint(to.position));
+		Host.Frames(2);
 		Host.MouseUp();
 		Host.Frame();
 	}
