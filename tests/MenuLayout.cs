@@ -5,10 +5,12 @@ using UnityEngine;
 
 /// <summary>
 /// The menu scene for tests. Each object a MenuBrain inspector field holds is made and named after
-/// the field (arrays: field0, field1..., field2_0 after a digit; an xAnim or xRenderer field sits on x's object), except
-/// those the code finds by name: menu_saveslotN, deleteN, music and sound (the save screen's
-/// renderers) and the keep's PartyButtonN. The town's buildings, one "exit" + screen name per menu
-/// and the warning's okay/cancel are added. Every screen sits at the camera x its menu moves to,
+/// the field (arrays: field0, field1..., field2_0 after a digit; an xAnim or xRenderer field sits on
+/// x's object), except those the code finds by name: menu_saveslotN, deleteN, music and sound (the
+/// save screen's renderers), the keep's PartyButtonN and the tavern's leftArrow, rightArrow and
+/// hireButton. The town's buildings, one "exit" + screen name per menu, the warning's okay/cancel,
+/// each window's field + "Okay"/"Cancel" and the merchant's merchantPortraitN are added. Every
+/// screen sits at the camera x its menu moves to,
 /// with its buttons on the layers of the masks that raycast them; windows are parked at y 7.
 /// Build() makes the database first, or keeps the one a level load left (setup changes it before
 /// the menu wakes), then the menu as a scene, so MenuBrain's Awake finds it all wired.
@@ -126,7 +128,8 @@ public class MenuLayout
 		foreach (string menu in new[] { "armory", "merchant", "academy", "tavern", "keep", "map" })
 			Button("exit" + menu, Exit, new Vector3(Screens[menu] - 6, 3, 0));
 		Grid(Brain.inventoryIcons, "armory", Brain.portraitButtons);
-		Grid(Brain.inventoryIcons2, "merchant", null);
+		// The merchant's portraits, where a dragged bag item is offered for sale, have no field.
+		Grid(Brain.inventoryIcons2, "merchant", Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => Make("merchantPortrait" + i, Vector3.zero)));
 		Grid(Brain.skillIcons, "academy", Brain.portraitButtons2);
 		Grid(Brain.keepIcons, "keep", Brain.portraitButtons3);
 

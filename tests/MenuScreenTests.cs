@@ -88,6 +88,13 @@ public class MenuScreenTests
 		Assert.Equal(62, db.gold);
 		Assert.Equal(new[] { 5, 1, -1 }, db.inventory[0..3]);
 		Assert.Equal(-1, db.merchant[0]);
+
+		// A bag item dragged onto a portrait is offered too; cancel keeps it.
+		m.Drag(m["inventoryIcons2_0"], m["merchantPortrait1"]);
+		Assert.Equal(new object[] { 0f, "10" }, new object[] { b.vendorWindow.position.y, b.vendorWindowPrice.text });
+		m.Tap("vendorWindowCancel");
+		Host.Seconds(0.3f);
+		Assert.Equal(new object[] { 7f, 5 }, new object[] { b.vendorWindow.position.y, db.inventory[0] });
 		Host.Seconds(1);
 		Assert.Equal("62", b.goldText2.text);
 	}
@@ -145,5 +152,191 @@ public class MenuScreenTests
 		Assert.Equal("Bram", b.recruitNameText.myText);
 		Host.Seconds(1);
 		Assert.Equal("90", b.goldText3.text);
+	}
+
+	[Fact]
+	public void KeepMovesMembersBetweenPartyAndReservesKeepingALeader()
+	{
+		MenuLayout m = Town(db => { db.reserves[0] = 2; db.partyDB[2].recruited = true; });
+		Database db = m.DB;
+		MenuBrain b = m.Brain;
+		Open(m, "keep");
+		Assert.Equal("Lv.1", b.keepLevels[0].text);
+		m.Tap("PartyButton2");
+		Assert.Equal(new[] { 0, -1, -1, -1 }, db.party);
+		Assert.Equal(new[] { 2, 1, -1 }, db.reserves[0..3]);
+		m.Tap("PartyButton1");
+		Assert.Equal(new[] { 0, -1, -1, -1 }, db.party);
+		m.Tap("keepIcons0");
+		Assert.Equal(new[] { 0, 2, -1, -1 }, db.party);
+		Assert.Equal(new[] { 1, -1, -1 }, db.reserves[0..3]);
+		Assert.True(b.keepIcons[0].enabled && !b.keepIcons[1].enabled);
+		m.Tap("PartyButton1");
+		Assert.Equal(new[] { 2, -1, -1, -1 }, db.party);
+		Assert.Equal(new[] { 1, 0, -1 }, db.reserves[0..3]);
+	}
+
+	[Fact]
+	public void MapShowsAReachableLevelAndItsBattleButtonSavesAndStartsIt()
+	{
+		MenuLayout m = Town(db => { db.whichSaveSlot = 1; db.gold = 55; db.levelDB[0].whichLevel[0].complete = true; });
+		Host.RegisterLevel(3, () => { });
+		Database db = m.DB;
+		MenuBrain b = m.Brain;
+		Open(m, "battle");
+		Assert.Equal("Greenvale", b.mapNameText.text);
+		m.Tap(b.mapIcons[1]);
+		Assert.Equal(new[] { "Mill", "The mill is overrun." }, new[] { b.levelNameText.myText, b.levelDescText.myText });
+		Assert.Equal(0, b.battleButton.position.y);
+		m.Tap(b.battleButton);
+		Host.Seconds(1.7f);
+		Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
+		Assert.Equal(new[] { 0, 1, 2 }, new[] { db.currentMap, db.whichLevel, db.transferLevel });
+		Assert.Equal("55", PlayerPrefs.GetString("1state").Split(',')[0]);
+	}
+
+	[Fact]
+	public void GearSlotsTakeOnlyTheirItemTypeAndWhatTheHerosClassMayUse()
+	{
+		// Shepherd (paladin) wears the short sword and leather armor; the elder staff is a cleric's.
+		MenuLayout m = Town(db => db.inventory = new[] { 4, 6, 12, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 });
+		Database db = m.DB;
+		Open(m, "armory");
+		var drags = new[] {
+			new { from = 0, to = 20, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
+			new { from = 1, to = 20, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
+			new { from = 3, to = 21, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
+			new { from = 3, to = 23, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
+			new { from = 2, to = 21, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
+			new { from = 1, to = 21, gear = new[] { 0, 6, -1, -1 }, bag = new[] { 4, 5, 12, 1, -1 } },
+			new { from = 21, to = 4, gear = new[] { 0, -1, -1, -1 }, bag = new[] { 4, 5, 12, 1, 6 } },
+			new { from = 20, to = 2, gear = new[] { 0, -1, -1, -1 }, bag = new[] { 4, 5, 12, 1, 6 } },
+			new { from = 20, to = 3, gear = new[] { 1, -1, -1, -1 }, bag = new[] { 4, 5, 12, 0, 6 } } };
+		foreach (var d in drags)
+		{
+			m.Drag(m["inventoryIcons" + d.from], m["inventoryIcons" + d.to]);
+			Assert.Equal(d.gear, db.partyDB[0].gear);
+			Assert.Equal(d.bag, db.inventory[0..5]);
+		}
+		Assert.Equal("12", m.Brain.armorText.text);
+
+		// Lucille the cleric takes it for her oak staff.
+		m.Tap("portraitButtons1");
+		m.Drag(m["inventoryIcons0"], m["inventoryIcons20"]);
+		Assert.Equal(new[] { 4, -1, -1, -1 }, db.partyDB[1].gear);
+		Assert.Equal(3, db.inventory[0]);
+	}
+
+	[Fact]
+	public void UpgradeCostsRoundedOneAndAHalfTimesTheUpgradesSellPriceAndWantsTheGold()
+	{
+		// 1.5 x 15 = 22.5 rounds to 22; Shepherd's short sword becomes the long sword.
+		MenuLayout m = Town(db => { db.gold = 21; db.itemDB[1].sellPrice = 15; db.inventory[2] = 0; });
+		Database db = m.DB;
+		MenuBrain b = m.Brain;
+		Open(m, "armory");
+		m.Tap("inventoryIcons2");
+		Assert.Equal(": 22", b.priceText.myText);
+		Assert.Equal(5, b.upgradeButton.position.y);
+		m.Tap(b.upgradeButton);
+		Assert.Equal(7, b.upgradeWindow.position.y);
+
+		db.gold = 22;
+		m.Tap("inventoryIcons20");
+		m.Tap(b.upgradeButton);
+		m.Tap("upgradeWindowOkay");
+		Host.Seconds(0.3f);
+		Assert.Equal(new[] { 0, 1 }, new[] { db.gold, db.partyDB[0].gear[0] });
+		Assert.Equal(new[] { "Long Sword", ": 225" }, new[] { b.itemNameText.myText, b.priceText.myText });
+		Assert.Equal(5, b.upgradeButton.position.y);
+		Assert.Equal("Weapons/Long Sword(Clone)", b.characterSheetWeapons[0].name);
+	}
+
+	[Fact]
+	public void MerchantOffersAPurchaseOnlyWithTheGoldAndAFreeBagSlot()
+	{
+		// The long sword costs 60: offered at 60 gold, not at 59, and not with a full bag.
+		MenuLayout m = Town(db => { db.gold = 59; db.merchant[0] = 1; });
+		Database db = m.DB;
+		MenuBrain b = m.Brain;
+		Open(m, "merchant");
+		m.Tap("inventoryIcons2_20");
+		Assert.Equal(": 60", b.priceText2.myText);
+		Assert.Equal(5, b.vendorButton.position.y);
+		m.Tap(b.vendorButton);
+		Assert.Equal(7, b.vendorWindow.position.y);
+
+		db.gold = 60;
+		for (int i = 2; i < 20; i++) db.inventory[i] = 0;
+		m.Tap("inventoryIcons2_20");
+		Assert.Equal(5, b.vendorButton.position.y);
+		db.inventory[19] = -1;
+		Trade(m, "inventoryIcons2_20");
+		Assert.Equal(new[] { 0, 1, -1 }, new[] { db.gold, db.inventory[19], db.merchant[0] });
+	}
+
+	[Fact]
+	public void HireFillsTheFirstFreePartySlotElseAReserveAndWantsTheGold()
+	{
+		MenuLayout m = Town(db => { db.gold = 19; db.party = new[] { 0, -1, 1, -1 }; db.partyDB[2].level = 2; db.partyDB[4].available = true; db.reserves[0] = 6; });
+		Database db = m.DB;
+		MenuBrain b = m.Brain;
+		Open(m, "tavern");
+		m.Tap("hireButton");
+		Host.Seconds(0.3f);
+		Assert.Equal(7, b.hireScreen.position.y);
+		Assert.False(db.partyDB[2].recruited);
+
+		db.gold = 50;
+		foreach (string hero in new[] { "Bram", "Mira", "Tobin" })
+		{
+			Assert.Equal(hero, b.recruitNameText.myText);
+			m.Tap("hireButton");
+			Host.Seconds(0.3f);
+			m.Tap("hireScreenOkay");
+			Host.Seconds(0.3f);
+		}
+		Assert.Equal(new[] { 0, 2, 1, 3 }, db.party);
+		Assert.Equal(new[] { 6, 4, -1 }, db.reserves[0..3]);
+		Assert.Equal(0, db.gold);
+	}
+
+	static string[] Icons(MenuBrain b, int count)
+	{
+		return Array.ConvertAll(b.mapIcons[0..count], t => t.name.Replace("(Clone)", ""));
+	}
+
+	[Fact]
+	public void MapLocksLevelsUntilTheirPrereqIsCompleteAndOpensTheNextRegion()
+	{
+		MenuLayout m = Town(db => { db.levelDB[0].whichLevel[0].complete = db.levelDB[0].whichLevel[1].complete = true; });
+		MenuBrain b = m.Brain;
+		Open(m, "battle");
+		Assert.Equal(new[] { "Checkbox", "Checkbox", "Skullface", "Crown", "Lock" }, Icons(b, 5));
+		m.Tap(b.mapIcons[2]);
+		m.Tap(b.mapIcons[4]);
+		Assert.Equal(new[] { "???", "You have not reached this location yet." }, new[] { b.levelNameText.myText, b.levelDescText.myText });
+		Assert.Equal(8, b.battleButton.position.y);
+
+		// The arena explains itself on the first visit only.
+		m.Tap(b.mapIcons[3]);
+		Assert.Equal(9, b.activeMenu);
+		for (int i = 0; i < 3; i++) MenuLayout.Tap(new Vector3(500, 400, 0));
+		m.Tap(b.mapIcons[3]);
+		Assert.Equal(5, b.activeMenu);
+		Assert.Equal("The crowd wants blood.  High score: 0", b.levelDescText.myText);
+
+		m.DB.levelDB[0].whichLevel[2].complete = true;
+		m.Tap("exitmap");
+		Host.Seconds(0.3f);
+		Open(m, "battle");
+		Assert.Equal("ArrowRight", Icons(b, 5)[4]);
+		m.Tap(b.mapIcons[4]);
+		Host.Seconds(0.8f);
+		Assert.Equal("Stonepeak", b.mapNameText.text);
+		Assert.Equal(new[] { "ArrowLeft", "Skullface", "Lock", "Lock" }, Icons(b, 4));
+		m.Tap(b.mapIcons[0]);
+		Host.Seconds(0.8f);
+		Assert.Equal("Greenvale", b.mapNameText.text);
 	}
 }
