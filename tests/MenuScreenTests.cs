@@ -39,7 +39,6 @@ public class MenuScreenTests
 		m.Drag(m["inventoryIcons1"], m["inventoryIcons22"]);
 		Assert.Equal(24, db.partyDB[0].gear[2]);
 		Assert.Equal(-1, db.inventory[1]);
-		Host.Seconds(0.5f);
 		Assert.Equal(new[] { "20", "17" }, new[] { b.powerText.text, b.armorText.text });
 		m.Drag(m["inventoryIcons2"], m["inventoryIcons5"]);
 		Assert.Equal(new[] { 5, -1, -1, -1, -1, 0 }, db.inventory[0..6]);
@@ -230,18 +229,18 @@ public class MenuScreenTests
 	[Fact]
 	public void UpgradeCostsRoundedOneAndAHalfTimesTheUpgradesSellPriceAndWantsTheGold()
 	{
-		// 1.5 x 15 = 22.5 rounds to 22; Shepherd's short sword becomes the long sword.
-		MenuLayout m = Town(db => { db.gold = 21; db.itemDB[1].sellPrice = 15; db.inventory[2] = 0; });
+		// 1.5 x 17 = 25.5 rounds to 26; Shepherd's short sword becomes the long sword.
+		MenuLayout m = Town(db => { db.gold = 25; db.itemDB[1].sellPrice = 17; db.inventory[2] = 0; });
 		Database db = m.DB;
 		MenuBrain b = m.Brain;
 		Open(m, "armory");
 		m.Tap("inventoryIcons2");
-		Assert.Equal(": 22", b.priceText.myText);
+		Assert.Equal(": 26", b.priceText.myText);
 		Assert.Equal(5, b.upgradeButton.position.y);
 		m.Tap(b.upgradeButton);
 		Assert.Equal(7, b.upgradeWindow.position.y);
 
-		db.gold = 22;
+		db.gold = 26;
 		m.Tap("inventoryIcons20");
 		m.Tap(b.upgradeButton);
 		m.Tap("upgradeWindowOkay");
