@@ -369,6 +369,14 @@ public static class BattleLayout
         mb.levelUpTextAnim = Many(4, i => mb.levelUpText[i].animation);
         mb.levelUpTextTimer = new float[4];
         mb.finalBrowniePoints = new[] { -1, -1, -1, -1 };
+        // What the boss deaths use: enemy prefabs (enemyPrefabs[5] follows the goblin boss),
+        // particle bursts and the stage's four layers.
+        mb.enemyPrefabs = Many(6, i => Enemy("boss" + i));
+        for (int i = 0; i < 6; i++) Host.RegisterResource("Enemies/boss" + i, mb.enemyPrefabs[i]);
+        mb.particleBursts = Many(2, i => Part("burst" + i, ui, Vector3.zero).AddComponent<ParticleBurst>());
+        var stage = Part("stage", ui, Vector3.zero).AddComponent<BattleStage>();
+        stage.layerConfig = Many(4, i => Part("layer" + i, stage.transform, Vector3.zero).AddComponent<Renderer>());
+        mb.currentStage = stage;
         mb.score = Part("score", ui, Vector3.zero).transform;
         mb.scoreText = mb.score.gameObject.AddComponent<TextMesh>();
         return mb;
