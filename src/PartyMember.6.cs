@@ -12,7 +12,7 @@ public partial class PartyMember : MonoBehaviour {
 	private static int[,] classSpecials = {
 		{ 212, 121, 6, 105, 123 },
 		{ -1, 11, 8, 0, 213 },
-		{ 1, -1, 23, 15, 16 },
+		{ -1, 1, 23, 15, 16 },
 		{ 4, 17, 2, 18, 24 },
 		{ 17, 4, 20, 15, 24 },
 		{ -1, 222, 218, 216, 219 },

@@ -112,9 +112,9 @@ public class PartyMemberTests
 
             Assert.True(leader.remainingCooldowns[0] > 0);
             int c = leader.characterClass;
-            if (c == 2 || c == 6 || c == 7 || c == 8)
+            if (c == 2 || c == 3 || c == 6 || c == 7 || c == 8)
                 Assert.True(foe.health < foe.maxHealth, "class " + c);
-            int buff = c == 1 ? 12 : c == 3 ? 1 : c == 4 ? 4 : c == 5 ? 17 : -1;
+            int buff = c == 1 ? 12 : c == 4 ? 4 : c == 5 ? 17 : -1;
             if (buff >= 0)
             {
                 Assert.True(leader.buffs[buff] > 0, "class " + c);
