@@ -168,12 +168,16 @@ public partial class EnemyScript : MonoBehaviour {
 	
 	/// <summary>
 	/// The end of every death, once the corpse is done, as a party member's death ends: its melee
-	/// slots are cleared and its own given back; 2 seconds later it blinks out and leaves the field
+	/// slots are cleared (their heroes let it go) and its own given back; 2 seconds later it blinks out and leaves the field
 	/// for its pool (x 10, health 0, upright again), where spawn can bring it back, and MotherBrain
 	/// counts the kill.
 	/// </summary>
 	public virtual IEnumerator returnToPool() {
-		for(var slot = 0; slot < 6; slot++) meleeOccupants[slot] = null;
+		for(var slot = 0; slot < 6; slot++) {
+			// The heroes on it lose it as their target and go back to looking for one.
+			if(meleeOccupants[slot] && meleeOccupants[slot].myTargetEnemyScript == this) meleeOccupants[slot].myTarget = null;
+			meleeOccupants[slot] = null;
+		}
 		attackers = 0;
 		if(myTargetScript != null && isMelee) myTargetScript.purgePosition(meleeSlot);
 		myTarget = null;

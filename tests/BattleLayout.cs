@@ -185,6 +185,7 @@ public static class BattleLayout
             new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0.3f),
             new Vector3(-0.5f, 0, -0.3f), new Vector3(0.5f, 0, 0.3f), new Vector3(0.5f, 0, -0.3f) };
         enemy.meleeOccupants = new PartyMember[6];
+        enemy.specialMoves = new SpecialMove[0];
         return go;
     }
 
