@@ -141,6 +141,7 @@ public static class BattleLayout
         Part("shield", go.transform, Vector3.zero);
         Clips(go, 1, "idle", "run", "select", "hitReact", "showHealth", "hideHealth", "die", "death", "defeat",
             "stun", "powerUp", "charge", "teleport", "sneakAttack", "shieldRush", "reckless");
+        go.animation["teleport"].wrapMode = WrapMode.ClampForever;
         bool caster = characterClass == 1 || characterClass >= 4 && characterClass <= 6;
         Clips(go, 0.5f, caster ? "cast" : "attack");
 
