@@ -218,7 +218,11 @@ public static class BattleLayout
         var hand = Part("TutorialHand", null, new Vector3(0, -100, 0));
         hand.AddComponent<HandScript>();
         Host.RegisterResource("TutorialHand", hand);
-        Host.RegisterResource("dummy", Enemy("dummy"));
+        // The dummy is never spawned from a pool: it stands on the enemy layer at full health.
+        var dummy = Enemy("dummy");
+        dummy.layer = EnemyLayer;
+        dummy.GetComponent<EnemyScript>().health = 200;
+        Host.RegisterResource("dummy", dummy);
     }
 
     // ---- the scene ----

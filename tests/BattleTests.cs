@@ -187,4 +187,131 @@ public class BattleTests
         Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
         Assert.Equal(1, db.transferLevel);
     }
+
+    static void Wipe(MotherBrain mb)
+    {
+        foreach (PartyMember hero in mb.playerScripts)
+            if (hero) hero.takeDamage(100000, Vector3.zero, mb.enemyScripts[0]);
+    }
+
+    [Fact]
+    public void DefeatRestocksTheMerchantAndGoesBackToTheMenu()
+    {
+        var mb = Battle(0, 0, BattleLayout.Quiet);
+        BattleLayout.Start(mb);
+        Wipe(mb);
+        Assert.DoesNotContain(-1, mb.DB.merchant);
+        Host.Seconds(2);
+        Assert.Equal(5.2f, mb.defeatText.position.y);
+        Assert.Empty(Host.LevelsLoaded);
+        Host.Seconds(5);
+        Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
+        Assert.Equal(1, mb.DB.transferLevel);
+        Assert.False(mb.DB.levelDB[0].whichLevel[0].complete);
+    }
+
+    [Fact]
+    public void ArenaScoresKillsRaisesTiersAndEndsWithTheRecordAndLoot()
+    {
+        var mb = Battle(0, 3, db => db.levelDB[0].whichLevel[3].highScore = 5);
+        Assert.True(mb.arenaMode);
+        Assert.Same(mb.pauseTransform, mb.score.parent);
+        Assert.Equal("Score: 0", mb.scoreText.text);
+        BattleLayout.Start(mb);
+        Slay(mb, () => mb.totalKills > 10 && mb.enemyScripts[0].maxHealth > 200);
+        Assert.Equal(220, mb.enemyScripts[0].maxHealth);
+        Assert.Equal(22, mb.enemyScripts[11].power);
+        Assert.Equal("Score: " + mb.totalKills, mb.scoreText.text);
+        int kills = mb.totalKills;
+
+        Wipe(mb);
+        Until(() => Host.LevelsLoaded.Count > 0);
+        LevelData arena = mb.DB.levelDB[0].whichLevel[3];
+        Assert.Equal(kills, arena.highScore);
+        Assert.Equal(kills.ToString(), mb.killCountTextText[0].text);
+        Assert.Contains(mb.DB.inventory[2], mb.DB.lootTables[1].tableContents);
+        Assert.Equal(100, mb.DB.gold);
+        Assert.False(arena.complete);
+        Assert.Equal(1, mb.DB.transferLevel);
+    }
+
+    [Fact]
+    public void TutorialRunsFromItsFirstDialogToItsEnd()
+    {
+        var mb = Battle(2, 0, db => db.tutorial = true);
+        PartyMember shepherd = mb.playerScripts[0], lucille = mb.playerScripts[1];
+        var text = GameObject.Find("Dialog").GetComponent<TextPrint>();
+        var window = text.transform.parent;
+        var hand = GameObject.Find("TutorialHand(Clone)").GetComponent<HandScript>();
+        System.Func<int, System.Func<bool>> at = n => () => mb.tutorialState == n;
+        System.Action<int> click = n =>
+        {
+            Host.MouseDown(new Vector3(512, 700, 0));
+            Host.Frame();
+            Host.MouseUp();
+            Host.Frames(2);
+            Assert.Equal(n, mb.tutorialState);
+        };
+        System.Action<PartyMember, Vector3> drag = (hero, to) => BattleLayout.Drag(mb, hero.myTransform.position, to);
+        Assert.True(shepherd.health < shepherd.maxHealth);
+
+        Until(at(2));
+        Assert.Equal(5.84f, window.localPosition.y);
+        Assert.Equal("tutorial 0", text.myText);
+        for (int n = 3; n <= 6; n++) click(n);
+        Assert.Equal("tutorial 4", text.myText);
+        Host.Seconds(0.5f);
+        Assert.True(hand.transform.position.x > shepherd.myTransform.position.x + 0.2f && hand.transform.position.x < 2);
+        click(7);
+        Assert.Equal(2, window.localPosition.y);
+        drag(shepherd, new Vector3(2, 0, 2));
+        Assert.Equal(-20, hand.transform.position.y);
+        Until(at(8));
+        for (int n = 9; n <= 11; n++) click(n);
+        drag(shepherd, new Vector3(2, 0, -2));
+        drag(lucille, new Vector3(-2.5f, 0, 3));
+        Host.Seconds(3);
+        drag(shepherd, new Vector3(0, 0, 1.3f));
+        drag(lucille, new Vector3(-1.3f, 0, 0.5f));
+        Until(at(12));
+        click(13);
+        var dummy = mb.enemyScripts[0];
+        click(14);
+        drag(shepherd, dummy.myTransform.position);
+        Until(at(15));
+        Until(() => dummy.myTransform.position.x == 10 && shepherd.myTarget == null);
+        for (int n = 16; n <= 18; n++) click(n);
+        Host.Seconds(0.5f);
+        Assert.Equal(shepherd.myTransform.position.x, hand.transform.position.x);
+        click(19);
+        BattleLayout.Tap(mb, shepherd.myTransform.position);
+        Assert.Equal(20, mb.tutorialState);
+        click(21);
+        click(22);
+        drag(lucille, shepherd.myTransform.position);
+        Until(at(23), 90);
+        for (int n = 24; n <= 28; n++) click(n);
+        // The goblin's first pick is random; the dialog has it go for Lucille.
+        var goblin = mb.enemyScripts[7];
+        while (goblin.myTargetScript != lucille) goblin.acquireRandomTarget();
+        Until(at(29), 30);
+        click(30);
+        click(31);
+        drag(shepherd, goblin.myTransform.position);
+        Until(at(32), 60);
+        for (int n = 33; n <= 37; n++) click(n);
+        BattleLayout.Tap(mb, lucille.myTransform.position);
+        Assert.Equal(38, mb.tutorialState);
+        click(39);
+        Assert.Same(mb.classIcons[0], mb.currentIcons[0]);
+        Assert.Same(mb.actionBar, hand.transform.parent);
+        click(40);
+        BattleLayout.Tap(mb, mb.actionButton1.position);
+        Until(at(42));
+        for (int n = 43; n <= 47; n++) click(n);
+        Assert.Equal("tutorial 34", text.myText);
+        Host.Seconds(3.1f);
+        Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
+        Assert.Equal(1, mb.DB.transferLevel);
+    }
 }
