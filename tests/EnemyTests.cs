@@ -7,12 +7,18 @@ public class EnemyTests
     // the foes a test brings in).
     static MotherBrain Battle(int[] party, params int[] wave)
     {
+        return Battle(false, party, wave);
+    }
+
+    static MotherBrain Battle(bool arena, int[] party, params int[] wave)
+    {
         var db = BattleLayout.NewDatabase();
+        db.levelDB[0].whichLevel[0].arena = arena;
         db.party = new[] { -1, -1, -1, -1 };
         party.CopyTo(db.party, 0);
         BattleLayout.Quiet(db);
         if (wave.Length > 0)
-            db.levelDB[0].whichLevel[0].waves = new[] { new Wave { initialDelay = 1, spawnDelay = 1, maxEnemies = 2, enemies = wave } };
+            db.levelDB[0].whichLevel[0].waves = new[] { new Wave { initialDelay = 1, spawnDelay = 1, maxEnemies = 6, enemies = wave } };
         var mb = BattleLayout.Battle(db);
         BattleLayout.Start(mb);
         return mb;
@@ -39,5 +45,89 @@ public class EnemyTests
         Assert.Equal(hero.maxHealth, hero.health);
         Until(() => hero.health < hero.maxHealth);
         Assert.Equal(hero.maxHealth - System.Math.Max(3, (int)(foe.power - hero.defense)), hero.health);
+    }
+
+    // A quiet battle's pooled enemy brought in at x, looking for a target (the only hero).
+    static EnemyScript Hunter(MotherBrain mb, int index, float x)
+    {
+        EnemyScript foe = BattleLayout.Foe(mb, index, new Vector3(x, 0, 0.6f));
+        foe.AIState = 1;
+        Until(() => foe.myTargetScript != null);
+        return foe;
+    }
+
+    static float Moved(EnemyScript foe, float seconds)
+    {
+        Vector3 from = foe.myTransform.position;
+        Host.Seconds(seconds);
+        return Vector3.Distance(from, foe.myTransform.position);
+    }
+
+    [Fact]
+    public void DebuffsSlowStopScareAndHurtThenExpire()
+    {
+        var mb = Battle(new[] { 0 });
+        EnemyScript foe = Hunter(mb, 0, 4.5f);
+        float walk = Moved(foe, 0.5f);
+        Assert.Equal(foe.moveSpeed * 0.5f, walk, 2);
+
+        foe.debuffs[3] = 0.5f;
+        foe.debuffs[4] = 0.2f;
+        Assert.Equal(walk * 0.2f, Moved(foe, 0.5f), 2);
+        Assert.Equal(0, foe.debuffs[3]);
+        Assert.Equal(0, foe.debuffs[4]);
+        Assert.Equal(walk, Moved(foe, 0.5f), 2);
+
+        foe.debuffs[8] = 0.5f;
+        Assert.Equal(0, Moved(foe, 0.5f));
+        foe.debuffs[1] = 0.5f;
+        Assert.Equal(0, Moved(foe, 0.4f));
+        Assert.Equal(1, foe.myAnimation["paralyzed"].weight);
+        Host.Seconds(0.1f);
+        Assert.Equal(walk, Moved(foe, 0.5f), 2);
+
+        foe.debuffs[5] = 0.5f;
+        foe.fearLocation = foe.myTransform.position + new Vector3(0, 0, -3);
+        foe.fearTimer = 1;
+        Vector3 from = foe.myTransform.position;
+        Host.Seconds(0.4f);
+        Assert.Equal(from + new Vector3(0, 0, -walk * 0.8f), foe.myTransform.position);
+        Assert.Equal(1, foe.myAnimation["fear"].weight);
+
+        foe.debuffs[0] = 1;
+        foe.poisonMagnitude = 50;
+        foe.debuffs[12] = 0.5f;
+        foe.baelDotMagnitude = 20;
+        Host.Seconds(1.04f);
+        Assert.Equal(foe.maxHealth - 50 - 10, foe.health, 0);
+        Assert.All(foe.debuffs, d => Assert.Equal(0, d));
+    }
+
+    [Fact]
+    public void KilledEnemyFallsCountsAndGoesBackToItsPoolForTheNextOfTheWave()
+    {
+        var mb = Battle(true, new[] { 0, 2 }, 1, 1, 1, 1, 1, 1, 1);
+        Until(() => mb.activeEnemies == 6);
+        EnemyScript foe = mb.enemyScripts[3];
+        Host.Seconds(1);
+        Assert.Equal(6, mb.activeEnemies);
+
+        foe.takeDamage(10000, new Vector3(1, 0, 0), mb.playerScripts[0]);
+        Assert.Equal(-100, foe.AIState);
+        Host.Seconds(3);
+        Assert.Equal(11, foe.gameObject.layer);
+        Assert.NotEqual(10, foe.myTransform.position.x);
+        Assert.Equal(0, mb.totalKills);
+        Until(() => foe.myTransform.position.x == 10);
+        Assert.Equal(0, foe.health);
+        Assert.Equal(0, foe.myTransform.rotation.x);
+        Assert.Equal(5, mb.activeEnemies);
+        Assert.Equal(1, mb.totalKills);
+        Assert.Equal("Score: 1", mb.scoreText.text);
+
+        Until(() => foe.myTransform.position.x != 10);
+        Assert.Equal(foe.maxHealth, foe.health);
+        Assert.Equal(10, foe.gameObject.layer);
+        Assert.Equal(6, mb.activeEnemies);
     }
 }
