@@ -130,4 +130,56 @@ public class EnemyTests
         Assert.Equal(10, foe.gameObject.layer);
         Assert.Equal(6, mb.activeEnemies);
     }
+
+    [Fact]
+    public void OozeBossSplitsIntoSmallerOozes()
+    {
+        var db = BattleLayout.NewDatabase();
+        db.levelDB[0].whichLevel[0].totalEnemyTypes = 3;
+        BattleLayout.Quiet(db);
+        var mb = BattleLayout.Battle(db);
+        BattleLayout.Start(mb);
+        EnemyScript boss = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
+        boss.oozeBoss = true;
+        boss.specialDeath = 3;
+
+        boss.takeDamage(10000, Vector3.zero, mb.playerScripts[0]);
+        Until(() => mb.enemyScripts[12].myTransform.position.x != 10);
+        Vector3 at = boss.myTransform.position;
+        Assert.Equal(at + new Vector3(0.6f, 0, -0.2f), mb.enemyScripts[12].myTransform.position);
+        Assert.Equal(at + new Vector3(-0.6f, 0, -0.2f), mb.enemyScripts[13].myTransform.position);
+        Assert.Equal(2, mb.activeEnemies);
+        Assert.Equal(mb.enemyScripts[12].maxHealth, mb.enemyScripts[12].health);
+        Assert.Same(boss.myTransform, boss.myEffects[2].myParent);
+        Until(() => boss.myTransform.position.x == 10);
+        Assert.Equal(6 - 1, mb.activeEnemies);
+    }
+
+    [Fact]
+    public void GoblinBossDeathBringsItsFollowUpForAClassFiveLeaderAndEndsTheLastFight()
+    {
+        var db = BattleLayout.NewDatabase();
+        db.party = new[] { 4, 0, -1, -1 };
+        db.currentMap = 3;
+        db.whichLevel = 11;
+        BattleLayout.Quiet(db);
+        var mb = BattleLayout.Battle(db);
+        mb.enemyPrefabs[5].GetComponent<EnemyScript>().health = 200;
+        BattleLayout.Start(mb);
+        EnemyScript boss = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
+        boss.specialDeath = 1;
+        foreach (Renderer layer in mb.currentStage.layerConfig) layer.enabled = false;
+
+        boss.takeDamage(10000, Vector3.zero, mb.playerScripts[1]);
+        Host.Seconds(0.2f);
+        EnemyScript next = mb.enemyScripts[0];
+        Assert.Equal("boss5(Clone)", next.name);
+        Assert.Same(boss, mb.enemyScripts[1]);
+        Assert.Equal(1, mb.activeEnemies);
+        Assert.All(mb.currentStage.layerConfig, layer => Assert.True(layer.enabled));
+        Until(() => next.myTargetScript != null);
+        Assert.False(mb.levelComplete);
+        Host.Seconds(3);
+        Assert.True(mb.levelComplete);
+    }
 }
