@@ -182,4 +182,40 @@ public class EnemyTests
         Host.Seconds(3);
         Assert.True(mb.levelComplete);
     }
+
+    [Fact]
+    public void EnemyBoltHurtsAHeroAndAHerosBoltCleavesAndPoisonsEnemies()
+    {
+        var db = BattleLayout.NewDatabase();
+        db.party = new[] { 3, 0, -1, -1 };
+        db.partyDB[3].passives = new[] { 1, 0, 0, 0 };
+        BattleLayout.Quiet(db);
+        var mb = BattleLayout.Battle(db);
+        BattleLayout.Start(mb);
+        PartyMember mage = mb.playerScripts[0], knight = mb.playerScripts[1];
+
+        EnemyScript archer = BattleLayout.Foe(mb, 6, new Vector3(3, 0, knight.myTransform.position.z));
+        var bolt = ((GameObject)Object.Instantiate(Resources.Load("Effects/bolt"))).GetComponent<EffectScript>();
+        bolt.myEnemyBoss = archer;
+        bolt.applyDebuff = 25;
+        archer.myEffects[0] = bolt;
+        archer.isMelee = false;
+        archer.myTarget = knight.myTransform;
+        archer.myTargetScript = knight;
+        archer.AIState = 0;
+        Until(() => knight.health < knight.maxHealth);
+        Assert.Equal(knight.maxHealth - System.Math.Max(3, (int)(archer.power - knight.defense)), knight.health);
+        Assert.Equal(mb.buffDurations[25], knight.buffs[25]);
+        Assert.Equal(3, archer.myTransform.position.x);
+        archer.AIState = -2;
+
+        EnemyScript a = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 2)), b = BattleLayout.Foe(mb, 1, new Vector3(2.5f, 0, 2));
+        mage.myEffects[0].applyDebuff = 0;
+        BattleLayout.Drag(mb, mage.myTransform.position, a.myTransform.position);
+        Until(() => b.health < b.maxHealth);
+        Assert.Equal(b.maxHealth - (int)(mage.power * 0.75f), b.health);
+        Assert.True(a.health <= a.maxHealth - (int)mage.power);
+        Assert.Equal(mb.debuffDurations[0], a.debuffs[0], 1);
+        Assert.Equal(mb.debuffMagnitudes[0] * mage.power, a.poisonMagnitude);
+    }
 }
