@@ -218,4 +218,130 @@ public class EnemyTests
         Assert.Equal(mb.debuffDurations[0], a.debuffs[0], 1);
         Assert.Equal(mb.debuffMagnitudes[0] * mage.power, a.poisonMagnitude);
     }
+
+    // ---- the rules ----
+
+    [Fact]
+    public void DamageToAnEnemyAddsBonusesOnTheBaseTauntsAndKills()
+    {
+        var mb = Battle(new[] { 1, 0 });
+        PartyMember healer = mb.playerScripts[0], knight = mb.playerScripts[1];
+        EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(3, 0, 0.6f));
+        foe.tauntable = true;
+        foe.myTargetScript = healer;
+        foe.myTarget = healer.myTransform;
+        foe.meleeSlot = healer.requestPosition(0, foe);
+        knight.buffs[14] = 10;
+        knight.bardBuffPower = 5;
+        foe.debuffs[2] = 10;
+        foe.debuffs[13] = 10;
+
+        Assert.Equal(150, foe.hypotheticalDamage(100, knight));
+        foe.takeDamage(100, Vector3.zero, knight);
+        Assert.Equal(foe.maxHealth - 150, foe.health);
+        Assert.Same(knight, foe.myTargetScript);
+        Assert.Equal(0, healer.attackers);
+        Assert.Same(foe, knight.meleeOccupants[foe.meleeSlot]);
+        Assert.Equal(0, foe.AIState);
+
+        foe.invincible = true;
+        foe.takeDamage(100, Vector3.zero, knight);
+        Assert.Equal(foe.maxHealth - 150, foe.health);
+        foe.invincible = false;
+        int points = knight.browniePoints;
+        foe.takeDamage(100, new Vector3(1, 0, 0), knight);
+        Assert.Equal(-100, foe.AIState);
+        Assert.Equal(points + 20, knight.browniePoints);
+        Assert.Equal(1, foe.myTransform.localScale.x);
+    }
+
+    [Fact]
+    public void DebuffTimersRunDownTakeTheirTintAndDamageOverTimeKills()
+    {
+        var mb = Battle(new[] { 0 });
+        EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(3, 0, 0.6f));
+        foe.debuffs[1] = 0.3f;
+        foe.debuffColor = new Color(0.26f, 0.18f, 0.34f);
+        foe.mostRecentDebuff = 1;
+        foe.debuffs[2] = 0.5f;
+        foe.debuffs[4] = 0.2f;
+        Host.Seconds(0.32f);
+        Assert.Equal(0, foe.debuffs[1]);
+        Assert.Equal(0.18f, foe.debuffs[2], 2);
+        Assert.Equal(0.2f, foe.debuffs[4]);
+        Assert.Equal(-1, foe.mostRecentDebuff);
+        Assert.Equal(new Color(0.25f, 0.25f, 0.25f), foe.debuffColor);
+
+        foe.debuffs[0] = 5;
+        foe.poisonMagnitude = 10000;
+        Host.Frames(2);
+        Assert.True(foe.health <= 0);
+        Assert.Equal(-100, foe.AIState);
+        Until(() => foe.myTransform.position.x == 10);
+        Assert.Equal(1, mb.totalKills);
+    }
+
+    [Fact]
+    public void SpawnStylesPlaceTheEnemy()
+    {
+        var mb = Battle(new[] { 0 });
+        float edge = mb.edge;
+        EnemyScript[] foes = new EnemyScript[9];
+        for (int style = 1; style <= 8; style++)
+        {
+            foes[style] = mb.enemyScripts[style - 1];
+            foes[style].spawningStyle = style;
+            Assert.True(foes[style].spawn());
+            Assert.Equal(foes[style].maxHealth, foes[style].health);
+            Assert.Equal(10, foes[style].gameObject.layer);
+            Vector3 at = foes[style].myTransform.position;
+            if (style == 2 || style == 3 || style == 6)
+            {
+                Assert.InRange(at.x, -edge + 0.7f, edge - 0.7f);
+                Assert.Equal(at.x > 0 ? 1 : -1, foes[style].myTransform.localScale.x);
+                Assert.Equal(-1, foes[style].AIState);
+                Assert.Equal(style == 2 ? 0 : 100, foes[style].actionTimer);
+            }
+            if (style == 3 || style == 6) Assert.InRange(at.z, mb.floor + 0.9f, mb.cieling - 0.8f);
+            else if (style != 7 && style != 8) Assert.InRange(at.z, mb.floor, mb.cieling);
+        }
+        Assert.Equal(edge + 1, foes[1].myTransform.position.x);
+        Assert.Equal(1, foes[1].myTransform.localScale.x);
+        Assert.Equal(-edge - 1, foes[4].myTransform.position.x);
+        Assert.Equal(edge + 1, System.Math.Abs(foes[5].myTransform.position.x));
+        Assert.Equal(new Vector3(edge + 1.5f, 0, 0), foes[7].myTransform.position);
+        Assert.Equal(new Vector3(12, 0, 0), foes[8].myTransform.position);
+        Assert.True(foes[8].invincible);
+        Assert.False(foes[1].spawn());
+
+        foes[2].standingAnimLength = 0.5f;
+        Host.Seconds(0.4f);
+        Assert.Equal(-1, foes[2].AIState);
+        Host.Seconds(0.2f);
+        Assert.NotEqual(-1, foes[2].AIState);
+    }
+
+    [Fact]
+    public void MeleeSlotsOnAnEnemyPairUpAndCollapseWhenFreed()
+    {
+        var mb = Battle(new[] { 0, 2, 4 });
+        PartyMember h0 = mb.playerScripts[0], h1 = mb.playerScripts[1], h2 = mb.playerScripts[2];
+        EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
+
+        h0.meleeSlot = foe.requestPosition(0, h0);
+        Assert.Equal(0, h0.meleeSlot);
+        h1.meleeSlot = foe.requestPosition(0, h1);
+        Assert.Equal(3, h1.meleeSlot);
+        Assert.Equal(2, h0.meleeSlot);
+        h2.myTransform.position = new Vector3(3, 0, 0.6f);
+        h2.meleeSlot = foe.requestPosition(0, h2);
+        Assert.Equal(1, h2.meleeSlot);
+        Assert.Equal(3, foe.attackers);
+
+        foe.purgePosition(h1.meleeSlot);
+        Assert.Equal(0, h0.meleeSlot);
+        Assert.Same(h0, foe.meleeOccupants[0]);
+        Assert.Null(foe.meleeOccupants[2]);
+        Assert.Equal(2, foe.attackers);
+    }
 }
