@@ -376,6 +376,7 @@ public static class BattleLayout
         mb.enemyPrefabs = Many(6, i => Enemy("boss" + i));
         for (int i = 0; i < 6; i++) Host.RegisterResource("Enemies/boss" + i, mb.enemyPrefabs[i]);
         mb.particleBursts = Many(2, i => Part("burst" + i, ui, Vector3.zero).AddComponent<ParticleBurst>());
+        foreach (ParticleBurst burst in mb.particleBursts) burst.particles = Many(5, i => Part("particle", burst.transform, Vector3.zero).transform);
         var stage = Part("stage", ui, Vector3.zero).AddComponent<BattleStage>();
         stage.layerConfig = Many(4, i => Part("layer" + i, stage.transform, Vector3.zero).AddComponent<Renderer>());
         mb.currentStage = stage;
