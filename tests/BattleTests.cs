@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -107,8 +108,20 @@ public class BattleTests
     [Fact]
     public void PauseStopsTimeOkayResumesCancelSurrenders()
     {
-        var mb = Battle(0, 0, BattleLayout.Quiet);
+        var mb = Battle(0, 0, db =>
+        {
+            BattleLayout.Quiet(db);
+            Host.RegisterResource("Music/battle", new AudioClip { length = 100 });
+        });
         BattleLayout.Start(mb);
+        Assert.True(mb.BGMusic.isPlaying);
+        float at = mb.BGMusic.time;
+        Host.Pause(true);
+        mb.BGMusic.Stop();
+        Host.Pause(false);
+        Assert.True(mb.BGMusic.isPlaying);
+        Assert.Equal(at, mb.BGMusic.time);
+
         var okay = GameObject.Find("okay").transform;
         var cancel = GameObject.Find("cancel").transform;
         System.Action<Transform> click = t =>
@@ -305,6 +318,7 @@ public class BattleTests
         click(39);
         Assert.Same(mb.classIcons[0], mb.currentIcons[0]);
         Assert.Same(mb.actionBar, hand.transform.parent);
+        Assert.Equal(new Vector3(0.4f, -0.35f, 0.2f), hand.transform.localPosition);
         click(40);
         BattleLayout.Tap(mb, mb.actionButton1.position);
         Until(at(42));
@@ -313,5 +327,93 @@ public class BattleTests
         Host.Seconds(3.1f);
         Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
         Assert.Equal(1, mb.DB.transferLevel);
+    }
+
+    // ---- the rules ----
+
+    [Fact]
+    public void StatsComeFromClassLevelWeaponArmorAndTrinkets()
+    {
+        var mb = Battle(0, 0, db =>
+        {
+            PartyData shepherd = db.partyDB[0], lucille = db.partyDB[1];
+            shepherd.level = 5;
+            shepherd.abilities = new[] { 1, 2, 4 };
+            shepherd.gear = new[] { 0, 5, 12, 7 };
+            lucille.level = 25;
+            lucille.gear = new[] { 3, -1, 36, 38 };
+        });
+        PartyMember s = mb.playerScripts[0], l = mb.playerScripts[1];
+        Assert.Equal(new[] { 600f, 600f, 23f, 21f }, new[] { s.maxHealth, s.health, s.power, s.defense });
+        Assert.Equal(new[] { 9f, 14f, 19f }, s.cooldowns);
+        Assert.Equal(0, s.passives[2]);
+        Assert.Equal(new[] { 860f, 50f, 34f }, new[] { l.maxHealth, l.power, l.defense });
+        Assert.Equal(1, l.passives[2]);
+        Assert.Equal(1.1f, l.bonusXP, 4);
+        Assert.Equal(1, s.bonusXP);
+        Assert.Equal(1.1f, mb.bonusGold, 4);
+    }
+
+    [Fact]
+    public void FinalBossVictoryPaysGoldTimesBonusRanksXPAndLevelsUpWithCarryOver()
+    {
+        var mb = Battle(3, 11, db =>
+        {
+            db.partyDB[1].gear = new[] { 3, -1, 36, -1 };
+            db.partyDB[1].level = 2;
+            db.partyDB[1].XP = 140;
+        });
+        Database db = mb.DB;
+        BattleLayout.Start(mb);
+        Slay(mb, () => mb.levelComplete);
+        mb.playerScripts[1].browniePoints = mb.playerScripts[0].browniePoints + 1;
+        Until(() => mb.animateXPBars);
+        Assert.InRange(db.gold - 100, 467, 633);
+        Assert.Equal("464 XP", mb.XPTextText[0].text);
+        Assert.Equal("500 XP", mb.XPTextText[5].text);
+        Until(() => Host.LevelsLoaded.Count > 0);
+        Assert.Equal(new[] { 4, 4 }, new[] { db.partyDB[0].level, db.partyDB[0].XP });
+        Assert.Equal(new[] { 5, 7 }, new[] { db.partyDB[1].level, db.partyDB[1].XP });
+        Assert.Equal(4, db.transferLevel);
+        Assert.Equal(0, db.finalBossKill);
+    }
+
+    [Fact]
+    public void NextLevelXPGrowsByTheTableAndItsLastFactorPastIt()
+    {
+        var mb = Battle();
+        Assert.Equal(new[] { 100, 150, 210, 273, 327, 376, 413, 454 },
+            new[] { 1, 2, 3, 4, 5, 6, 7, 8 }.Select(mb.calculateNextLevelXP));
+    }
+
+    [Fact]
+    public void WaveSpawnsWhileThereIsRoomAndAFreeCopyOfTheType()
+    {
+        var mb = Battle(0, 0, db => db.levelDB[0].whichLevel[0].waves = new[] {
+            new Wave { initialDelay = 1, spawnDelay = 0.5f, maxEnemies = 2, enemies = new[] { 1, 1, 1, 1, 1, 1, 1, 2 } } });
+        BattleLayout.Start(mb, 5);
+        Assert.Equal(2, mb.activeEnemies);
+        Assert.Equal(0.5f, mb.spawnDelay);
+        mb.maxEnemies = 10;
+        Host.Seconds(5);
+        Assert.Equal(6, mb.activeEnemies);
+        Assert.Equal(6, mb.wavePosition);
+    }
+
+    [Fact]
+    public void ArenaKeepsAHigherRecordAndAFullBagGetsNoLoot()
+    {
+        var mb = Battle(0, 3, db =>
+        {
+            db.levelDB[0].whichLevel[3].highScore = 100;
+            for (int i = 0; i < db.inventory.Length; i++) db.inventory[i] = 1;
+        });
+        BattleLayout.Start(mb, 1);
+        Wipe(mb);
+        Until(() => Host.LevelsLoaded.Count > 0);
+        Assert.Equal(100, mb.DB.levelDB[0].whichLevel[3].highScore);
+        Assert.Equal(20, mb.recordText.position.y);
+        Assert.Equal("Inventory Full!", mb.lootTextText[0].text);
+        Assert.DoesNotContain(-1, mb.DB.merchant);
     }
 }
