@@ -8,6 +8,7 @@ using UnityEngine;
 //   var db = BattleLayout.NewDatabase();   // then pick db.party, currentMap, whichLevel, tutorial
 //   var mb = BattleLayout.Battle(db);      // prefabs registered, scene built, Awakes run
 //   BattleLayout.Start(mb);                // past the entrance delay, heroes in place
+// or, with no waves coming: BattleLayout.QuietBattle(new[] { 0, 1 }).
 public static class BattleLayout
 {
     public const int PartyLayer = 8, GroundLayer = 9, EnemyLayer = 10, BarLayer = 12, OkayLayer = 13, CancelLayer = 14;
@@ -29,6 +30,27 @@ public static class BattleLayout
     public static void Start(MotherBrain mb, float seconds = 3)
     {
         Host.Seconds(seconds);
+    }
+
+    // A battle of the given heroes (partyDB indexes) with no waves coming, past its entrance;
+    // setup changes the database after the waves are quieted.
+    public static MotherBrain QuietBattle(int[] party, Action<Database> setup = null)
+    {
+        var db = NewDatabase();
+        db.party = new[] { -1, -1, -1, -1 };
+        party.CopyTo(db.party, 0);
+        Quiet(db);
+        if (setup != null) setup(db);
+        var mb = Battle(db);
+        Start(mb);
+        return mb;
+    }
+
+    // Runs frames until done() holds, for 20 s at the most.
+    public static void Until(Func<bool> done, float seconds = 20)
+    {
+        for (int i = 0; i < seconds * 50 && !done(); i++) Host.Frame();
+        Xunit.Assert.True(done());
     }
 
     // The level's waves give way to one that never arrives, so only the enemies a test brings

@@ -14,12 +14,6 @@ public class BattleTests
         return BattleLayout.Battle(db);
     }
 
-    static void Until(System.Func<bool> done, float seconds = 20)
-    {
-        for (int i = 0; i < seconds * 50 && !done(); i++) Host.Frame();
-        Assert.True(done());
-    }
-
     // ---- the jobs ----
 
     [Fact]
@@ -45,8 +39,7 @@ public class BattleTests
     [Fact]
     public void OrdersSelectMoveAttackAndHeal()
     {
-        var mb = Battle(0, 0, BattleLayout.Quiet);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
         PartyMember shepherd = mb.playerScripts[0], lucille = mb.playerScripts[1];
         var foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 1.5f));
 
@@ -67,19 +60,18 @@ public class BattleTests
         BattleLayout.Drag(mb, shepherd.myTransform.position, foe.myTransform.position);
         Assert.Same(foe, shepherd.myTargetEnemyScript);
         Assert.Same(shepherd, foe.meleeOccupants[shepherd.meleeSlot]);
-        Until(() => foe.health < foe.maxHealth);
+        BattleLayout.Until(() => foe.health < foe.maxHealth);
 
         shepherd.health = 100;
         BattleLayout.Drag(mb, lucille.myTransform.position, shepherd.myTransform.position);
         Assert.Same(shepherd.myTransform, lucille.myTarget);
-        Until(() => shepherd.health > 100);
+        BattleLayout.Until(() => shepherd.health > 100);
     }
 
     [Fact]
     public void SpecialFromTheBarPowersUpAndItsShadeShowsTheCooldown()
     {
-        var mb = Battle(0, 0, BattleLayout.Quiet);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
         PartyMember shepherd = mb.playerScripts[0];
         BattleLayout.Tap(mb, shepherd.myTransform.position);
         Host.Frames(5);
@@ -108,12 +100,7 @@ public class BattleTests
     [Fact]
     public void PauseStopsTimeOkayResumesCancelSurrenders()
     {
-        var mb = Battle(0, 0, db =>
-        {
-            BattleLayout.Quiet(db);
-            Host.RegisterResource("Music/battle", new AudioClip { length = 100 });
-        });
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 }, db => Host.RegisterResource("Music/battle", new AudioClip { length = 100 }));
         Assert.True(mb.BGMusic.isPlaying);
         float at = mb.BGMusic.time;
         Host.Pause(true);
@@ -157,7 +144,7 @@ public class BattleTests
     // Kills every enemy on the field each frame until done() holds.
     static void Slay(MotherBrain mb, System.Func<bool> done, float seconds = 60)
     {
-        Until(() =>
+        BattleLayout.Until(() =>
         {
             foreach (EnemyScript e in mb.enemyScripts)
                 if (e && e.health > 0 && e.myTransform.position.x != 10 && e.gameObject.layer == BattleLayout.EnemyLayer)
@@ -186,14 +173,14 @@ public class BattleTests
         Assert.True(level.complete);
         Assert.True(mb.disableInput);
 
-        Until(() => db.gold != 100);
+        BattleLayout.Until(() => db.gold != 100);
         Assert.InRange(db.gold - 100, 34, 46);
         Host.Seconds(0.5f);
         Assert.NotEqual(-1, db.inventory[2]);
         Assert.Contains(db.inventory[2], db.lootTables[0].tableContents);
-        Until(() => mb.animateXPBars);
+        BattleLayout.Until(() => mb.animateXPBars);
         Assert.True(db.partyDB[0].XP > 30 && db.partyDB[1].XP > 30);
-        Until(() => !mb.animateXPBars);
+        BattleLayout.Until(() => !mb.animateXPBars);
         Assert.DoesNotContain(-1, db.merchant);
         Assert.Empty(Host.LevelsLoaded);
         Host.Seconds(4);
@@ -210,8 +197,7 @@ public class BattleTests
     [Fact]
     public void DefeatRestocksTheMerchantAndGoesBackToTheMenu()
     {
-        var mb = Battle(0, 0, BattleLayout.Quiet);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
         Wipe(mb);
         Assert.DoesNotContain(-1, mb.DB.merchant);
         Host.Seconds(2);
@@ -238,7 +224,7 @@ public class BattleTests
         int kills = mb.totalKills;
 
         Wipe(mb);
-        Until(() => Host.LevelsLoaded.Count > 0);
+        BattleLayout.Until(() => Host.LevelsLoaded.Count > 0);
         LevelData arena = mb.DB.levelDB[0].whichLevel[3];
         Assert.Equal(kills, arena.highScore);
         Assert.Equal(kills.ToString(), mb.killCountTextText[0].text);
@@ -268,7 +254,7 @@ public class BattleTests
         System.Action<PartyMember, Vector3> drag = (hero, to) => BattleLayout.Drag(mb, hero.myTransform.position, to);
         Assert.True(shepherd.health < shepherd.maxHealth);
 
-        Until(at(2));
+        BattleLayout.Until(at(2));
         Assert.Equal(5.84f, window.localPosition.y);
         Assert.Equal("tutorial 0", text.myText);
         for (int n = 3; n <= 6; n++) click(n);
@@ -279,20 +265,20 @@ public class BattleTests
         Assert.Equal(2, window.localPosition.y);
         drag(shepherd, new Vector3(2, 0, 2));
         Assert.Equal(-20, hand.transform.position.y);
-        Until(at(8));
+        BattleLayout.Until(at(8));
         for (int n = 9; n <= 11; n++) click(n);
         drag(shepherd, new Vector3(2, 0, -2));
         drag(lucille, new Vector3(-2.5f, 0, 3));
         Host.Seconds(3);
         drag(shepherd, new Vector3(0, 0, 1.3f));
         drag(lucille, new Vector3(-1.3f, 0, 0.5f));
-        Until(at(12));
+        BattleLayout.Until(at(12));
         click(13);
         var dummy = mb.enemyScripts[0];
         click(14);
         drag(shepherd, dummy.myTransform.position);
-        Until(at(15));
-        Until(() => dummy.myTransform.position.x == 10 && shepherd.myTarget == null);
+        BattleLayout.Until(at(15));
+        BattleLayout.Until(() => dummy.myTransform.position.x == 10 && shepherd.myTarget == null);
         for (int n = 16; n <= 18; n++) click(n);
         Host.Seconds(0.5f);
         Assert.Equal(shepherd.myTransform.position.x, hand.transform.position.x);
@@ -302,16 +288,16 @@ public class BattleTests
         click(21);
         click(22);
         drag(lucille, shepherd.myTransform.position);
-        Until(at(23), 90);
+        BattleLayout.Until(at(23), 90);
         for (int n = 24; n <= 28; n++) click(n);
         // The goblin's first pick is random; the dialog has it go for Lucille.
         var goblin = mb.enemyScripts[7];
         while (goblin.myTargetScript != lucille) goblin.acquireRandomTarget();
-        Until(at(29), 30);
+        BattleLayout.Until(at(29), 30);
         click(30);
         click(31);
         drag(shepherd, goblin.myTransform.position);
-        Until(at(32), 60);
+        BattleLayout.Until(at(32), 60);
         for (int n = 33; n <= 37; n++) click(n);
         BattleLayout.Tap(mb, lucille.myTransform.position);
         Assert.Equal(38, mb.tutorialState);
@@ -321,7 +307,7 @@ public class BattleTests
         Assert.Equal(new Vector3(0.4f, -0.35f, 0.2f), hand.transform.localPosition);
         click(40);
         BattleLayout.Tap(mb, mb.actionButton1.position);
-        Until(at(42));
+        BattleLayout.Until(at(42));
         for (int n = 43; n <= 47; n++) click(n);
         Assert.Equal("tutorial 34", text.myText);
         Host.Seconds(3.1f);
@@ -367,11 +353,11 @@ public class BattleTests
         BattleLayout.Start(mb);
         Slay(mb, () => mb.levelComplete);
         mb.playerScripts[1].browniePoints = mb.playerScripts[0].browniePoints + 1;
-        Until(() => mb.animateXPBars);
+        BattleLayout.Until(() => mb.animateXPBars);
         Assert.InRange(db.gold - 100, 467, 633);
         Assert.Equal("464 XP", mb.XPTextText[0].text);
         Assert.Equal("500 XP", mb.XPTextText[5].text);
-        Until(() => Host.LevelsLoaded.Count > 0);
+        BattleLayout.Until(() => Host.LevelsLoaded.Count > 0);
         Assert.Equal(new[] { 4, 4 }, new[] { db.partyDB[0].level, db.partyDB[0].XP });
         Assert.Equal(new[] { 5, 7 }, new[] { db.partyDB[1].level, db.partyDB[1].XP });
         Assert.Equal(4, db.transferLevel);
@@ -410,7 +396,7 @@ public class BattleTests
         });
         BattleLayout.Start(mb, 1);
         Wipe(mb);
-        Until(() => Host.LevelsLoaded.Count > 0);
+        BattleLayout.Until(() => Host.LevelsLoaded.Count > 0);
         Assert.Equal(100, mb.DB.levelDB[0].whichLevel[3].highScore);
         Assert.Equal(20, mb.recordText.position.y);
         Assert.Equal("Inventory Full!", mb.lootTextText[0].text);

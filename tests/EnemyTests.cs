@@ -3,47 +3,21 @@ using Xunit;
 
 public class EnemyTests
 {
-    // A battle of the given heroes (partyDB indexes) against one wave of enemy types (none: only
-    // the foes a test brings in).
-    static MotherBrain Battle(int[] party, params int[] wave)
-    {
-        return Battle(false, party, wave);
-    }
-
-    static MotherBrain Battle(bool arena, int[] party, params int[] wave)
-    {
-        var db = BattleLayout.NewDatabase();
-        db.levelDB[0].whichLevel[0].arena = arena;
-        db.party = new[] { -1, -1, -1, -1 };
-        party.CopyTo(db.party, 0);
-        BattleLayout.Quiet(db);
-        if (wave.Length > 0)
-            db.levelDB[0].whichLevel[0].waves = new[] { new Wave { initialDelay = 1, spawnDelay = 1, maxEnemies = 6, enemies = wave } };
-        var mb = BattleLayout.Battle(db);
-        BattleLayout.Start(mb);
-        return mb;
-    }
-
-    static void Until(System.Func<bool> done, int frames = 1000)
-    {
-        for (int i = 0; i < frames && !done(); i++) Host.Frame();
-        Assert.True(done());
-    }
-
     // ---- the jobs, in a battle run by MotherBrain ----
 
     [Fact]
     public void SpawnedEnemyPicksAHeroWalksToItsSlotAndHitsIt()
     {
-        var mb = Battle(new[] { 0 }, 1);
+        var mb = BattleLayout.QuietBattle(new[] { 0 }, db => db.levelDB[0].whichLevel[0].waves = new[] {
+            new Wave { initialDelay = 1, spawnDelay = 1, maxEnemies = 6, enemies = new[] { 1 } } });
         PartyMember hero = mb.playerScripts[0];
         EnemyScript foe = mb.enemyScripts[0];
         Assert.Equal(1, mb.activeEnemies);
 
-        Until(() => foe.myTargetScript == hero && Vector3.Distance(foe.myTransform.position, hero.myTransform.position + hero.meleePositions[foe.meleeSlot]) <= 0.07f);
+        BattleLayout.Until(() => foe.myTargetScript == hero && Vector3.Distance(foe.myTransform.position, hero.myTransform.position + hero.meleePositions[foe.meleeSlot]) <= 0.07f);
         Assert.Same(foe, hero.meleeOccupants[foe.meleeSlot]);
         Assert.Equal(hero.maxHealth, hero.health);
-        Until(() => hero.health < hero.maxHealth);
+        BattleLayout.Until(() => hero.health < hero.maxHealth);
         Assert.Equal(hero.maxHealth - System.Math.Max(3, (int)(foe.power - hero.defense)), hero.health);
     }
 
@@ -52,7 +26,7 @@ public class EnemyTests
     {
         EnemyScript foe = BattleLayout.Foe(mb, index, new Vector3(x, 0, 0.6f));
         foe.AIState = 1;
-        Until(() => foe.myTargetScript != null);
+        BattleLayout.Until(() => foe.myTargetScript != null);
         return foe;
     }
 
@@ -66,7 +40,7 @@ public class EnemyTests
     [Fact]
     public void DebuffsSlowStopScareAndHurtThenExpire()
     {
-        var mb = Battle(new[] { 0 });
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         EnemyScript foe = Hunter(mb, 0, 4.5f);
         float walk = Moved(foe, 0.5f);
         Assert.Equal(foe.moveSpeed * 0.5f, walk, 2);
@@ -106,8 +80,13 @@ public class EnemyTests
     [Fact]
     public void KilledEnemyFallsCountsAndGoesBackToItsPoolForTheNextOfTheWave()
     {
-        var mb = Battle(true, new[] { 0, 2 }, 1, 1, 1, 1, 1, 1, 1);
-        Until(() => mb.activeEnemies == 6);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 2 }, db =>
+        {
+            db.levelDB[0].whichLevel[0].arena = true;
+            db.levelDB[0].whichLevel[0].waves = new[] {
+                new Wave { initialDelay = 1, spawnDelay = 1, maxEnemies = 6, enemies = new[] { 1, 1, 1, 1, 1, 1, 1 } } };
+        });
+        BattleLayout.Until(() => mb.activeEnemies == 6);
         EnemyScript foe = mb.enemyScripts[3];
         Host.Seconds(1);
         Assert.Equal(6, mb.activeEnemies);
@@ -118,14 +97,14 @@ public class EnemyTests
         Assert.Equal(11, foe.gameObject.layer);
         Assert.NotEqual(10, foe.myTransform.position.x);
         Assert.Equal(0, mb.totalKills);
-        Until(() => foe.myTransform.position.x == 10);
+        BattleLayout.Until(() => foe.myTransform.position.x == 10);
         Assert.Equal(0, foe.health);
         Assert.Equal(0, foe.myTransform.rotation.x);
         Assert.Equal(5, mb.activeEnemies);
         Assert.Equal(1, mb.totalKills);
         Assert.Equal("Score: 1", mb.scoreText.text);
 
-        Until(() => foe.myTransform.position.x != 10);
+        BattleLayout.Until(() => foe.myTransform.position.x != 10);
         Assert.Equal(foe.maxHealth, foe.health);
         Assert.Equal(10, foe.gameObject.layer);
         Assert.Equal(6, mb.activeEnemies);
@@ -134,38 +113,33 @@ public class EnemyTests
     [Fact]
     public void OozeBossSplitsIntoSmallerOozes()
     {
-        var db = BattleLayout.NewDatabase();
-        db.levelDB[0].whichLevel[0].totalEnemyTypes = 3;
-        BattleLayout.Quiet(db);
-        var mb = BattleLayout.Battle(db);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 }, db => db.levelDB[0].whichLevel[0].totalEnemyTypes = 3);
         EnemyScript boss = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
         boss.oozeBoss = true;
         boss.specialDeath = 3;
 
         boss.takeDamage(10000, Vector3.zero, mb.playerScripts[0]);
-        Until(() => mb.enemyScripts[12].myTransform.position.x != 10);
+        BattleLayout.Until(() => mb.enemyScripts[12].myTransform.position.x != 10);
         Vector3 at = boss.myTransform.position;
         Assert.Equal(at + new Vector3(0.6f, 0, -0.2f), mb.enemyScripts[12].myTransform.position);
         Assert.Equal(at + new Vector3(-0.6f, 0, -0.2f), mb.enemyScripts[13].myTransform.position);
         Assert.Equal(2, mb.activeEnemies);
         Assert.Equal(mb.enemyScripts[12].maxHealth, mb.enemyScripts[12].health);
         Assert.Same(boss.myTransform, boss.myEffects[2].myParent);
-        Until(() => boss.myTransform.position.x == 10);
+        BattleLayout.Until(() => boss.myTransform.position.x == 10);
         Assert.Equal(6 - 1, mb.activeEnemies);
     }
 
     [Fact]
     public void GoblinBossDeathBringsItsFollowUpForAClassFiveLeaderAndEndsTheLastFight()
     {
-        var db = BattleLayout.NewDatabase();
-        db.party = new[] { 4, 0, -1, -1 };
-        db.currentMap = 3;
-        db.whichLevel = 11;
-        BattleLayout.Quiet(db);
-        var mb = BattleLayout.Battle(db);
+        var mb = BattleLayout.QuietBattle(new[] { 4, 0 }, db =>
+        {
+            db.currentMap = 3;
+            db.whichLevel = 11;
+            BattleLayout.Quiet(db);
+        });
         mb.enemyPrefabs[5].GetComponent<EnemyScript>().health = 200;
-        BattleLayout.Start(mb);
         EnemyScript boss = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
         boss.specialDeath = 1;
         foreach (Renderer layer in mb.currentStage.layerConfig) layer.enabled = false;
@@ -180,7 +154,7 @@ public class EnemyTests
         Transform burst = mb.particleBursts[1].transform;
         Assert.Equal(0, Vector3.Distance(burst.position, next.myTransform.position), 0);
         Assert.All(mb.particleBursts[1].particles, p => Assert.InRange(Vector3.Distance(p.position, burst.position), 0.001f, 0.87f));
-        Until(() => next.myTargetScript != null);
+        BattleLayout.Until(() => next.myTargetScript != null);
         Assert.False(mb.levelComplete);
         Host.Seconds(3);
         Assert.True(mb.levelComplete);
@@ -189,12 +163,7 @@ public class EnemyTests
     [Fact]
     public void EnemyBoltHurtsAHeroAndAHerosBoltCleavesAndPoisonsEnemies()
     {
-        var db = BattleLayout.NewDatabase();
-        db.party = new[] { 3, 0, -1, -1 };
-        db.partyDB[3].passives = new[] { 1, 0, 0, 0 };
-        BattleLayout.Quiet(db);
-        var mb = BattleLayout.Battle(db);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 3, 0 }, db => db.partyDB[3].passives = new[] { 1, 0, 0, 0 });
         PartyMember mage = mb.playerScripts[0], knight = mb.playerScripts[1];
 
         EnemyScript archer = BattleLayout.Foe(mb, 6, new Vector3(3, 0, knight.myTransform.position.z));
@@ -206,7 +175,7 @@ public class EnemyTests
         archer.myTarget = knight.myTransform;
         archer.myTargetScript = knight;
         archer.AIState = 0;
-        Until(() => knight.health < knight.maxHealth);
+        BattleLayout.Until(() => knight.health < knight.maxHealth);
         Assert.Equal(knight.maxHealth - System.Math.Max(3, (int)(archer.power - knight.defense)), knight.health);
         Assert.Equal(mb.buffDurations[25], knight.buffs[25]);
         Assert.Equal(3, archer.myTransform.position.x);
@@ -215,7 +184,7 @@ public class EnemyTests
         EnemyScript a = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 2)), b = BattleLayout.Foe(mb, 1, new Vector3(2.5f, 0, 2));
         mage.myEffects[0].applyDebuff = 0;
         BattleLayout.Drag(mb, mage.myTransform.position, a.myTransform.position);
-        Until(() => b.health < b.maxHealth);
+        BattleLayout.Until(() => b.health < b.maxHealth);
         Assert.Equal(b.maxHealth - (int)(mage.power * 0.75f), b.health);
         Assert.True(a.health <= a.maxHealth - (int)mage.power);
         Assert.Equal(mb.debuffDurations[0], a.debuffs[0], 1);
@@ -227,7 +196,7 @@ public class EnemyTests
     [Fact]
     public void DamageToAnEnemyAddsBonusesOnTheBaseTauntsAndKills()
     {
-        var mb = Battle(new[] { 1, 0 });
+        var mb = BattleLayout.QuietBattle(new[] { 1, 0 });
         PartyMember healer = mb.playerScripts[0], knight = mb.playerScripts[1];
         EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(3, 0, 0.6f));
         foe.tauntable = true;
@@ -261,7 +230,7 @@ public class EnemyTests
     [Fact]
     public void DebuffTimersRunDownTakeTheirTintAndDamageOverTimeKills()
     {
-        var mb = Battle(new[] { 0 });
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(3, 0, 0.6f));
         foe.debuffs[1] = 0.3f;
         foe.debuffColor = new Color(0.26f, 0.18f, 0.34f);
@@ -280,14 +249,14 @@ public class EnemyTests
         Host.Frames(2);
         Assert.True(foe.health <= 0);
         Assert.Equal(-100, foe.AIState);
-        Until(() => foe.myTransform.position.x == 10);
+        BattleLayout.Until(() => foe.myTransform.position.x == 10);
         Assert.Equal(1, mb.totalKills);
     }
 
     [Fact]
     public void SpawnStylesPlaceTheEnemy()
     {
-        var mb = Battle(new[] { 0 });
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         float edge = mb.edge;
         EnemyScript[] foes = new EnemyScript[9];
         for (int style = 1; style <= 8; style++)
@@ -327,7 +296,7 @@ public class EnemyTests
     [Fact]
     public void MeleeSlotsOnAnEnemyPairUpAndCollapseWhenFreed()
     {
-        var mb = Battle(new[] { 0, 2, 4 });
+        var mb = BattleLayout.QuietBattle(new[] { 0, 2, 4 });
         PartyMember h0 = mb.playerScripts[0], h1 = mb.playerScripts[1], h2 = mb.playerScripts[2];
         EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
 

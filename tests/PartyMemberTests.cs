@@ -3,22 +3,10 @@ using Xunit;
 
 public class PartyMemberTests
 {
-    // A battle of the given heroes (partyDB indexes) with no waves coming.
-    static MotherBrain Battle(params int[] party)
-    {
-        var db = BattleLayout.NewDatabase();
-        db.party = new[] { -1, -1, -1, -1 };
-        party.CopyTo(db.party, 0);
-        BattleLayout.Quiet(db);
-        var mb = BattleLayout.Battle(db);
-        BattleLayout.Start(mb);
-        return mb;
-    }
-
     [Fact]
     public void MeleeHeroTakesASlotWalksThereAndHits()
     {
-        var mb = Battle(0);
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         var hero = mb.playerScripts[0];
         var foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
         hero.critChance = 101;
@@ -32,7 +20,7 @@ public class PartyMemberTests
         Assert.Same(hero, foe.meleeOccupants[hero.meleeSlot]);
         Assert.Equal(1, foe.attackers);
 
-        for (int i = 0; i < 300 && foe.health == foe.maxHealth; i++) Host.Frame();
+        BattleLayout.Until(() => foe.health < foe.maxHealth);
         int hit = (int)(hero.power * 2) + 5;
         Assert.Equal(foe.maxHealth - hit, foe.health);
         Assert.Equal(100 + hit * 0.5f, hero.health, 3);
@@ -42,7 +30,7 @@ public class PartyMemberTests
     [Fact]
     public void RangedHerosBoltFliesToItsTargetAndHurtsIt()
     {
-        var mb = Battle(3);
+        var mb = BattleLayout.QuietBattle(new[] { 3 });
         var hero = mb.playerScripts[0];
         var foe = BattleLayout.Foe(mb, 0, new Vector3(3, 0, 0.6f));
 
@@ -53,7 +41,7 @@ public class PartyMemberTests
         Assert.Same(foe.myTransform, bolt.myParent);
         Assert.Equal(foe.maxHealth, foe.health);
 
-        for (int i = 0; i < 300 && bolt.enabled; i++) Host.Frame();
+        BattleLayout.Until(() => !bolt.enabled);
         Assert.Equal(foe.maxHealth - (int)hero.power, foe.health);
         Assert.True(hero.myEffects[1].enabled);
         Assert.Equal(foe.myTransform.position, hero.myEffects[1].myTransform.position);
@@ -62,12 +50,7 @@ public class PartyMemberTests
     [Fact]
     public void ClericHealsWithSplashAndHealOverTimeAndBardBuffs()
     {
-        var db = BattleLayout.NewDatabase();
-        db.party = new[] { 1, 0, 2, 5 };
-        db.partyDB[1].passives = new[] { 1, -1, 0, 0 };
-        BattleLayout.Quiet(db);
-        var mb = BattleLayout.Battle(db);
-        BattleLayout.Start(mb);
+        var mb = BattleLayout.QuietBattle(new[] { 1, 0, 2, 5 }, db => db.partyDB[1].passives = new[] { 1, -1, 0, 0 });
         PartyMember cleric = mb.playerScripts[0], wounded = mb.playerScripts[1], near = mb.playerScripts[2], bard = mb.playerScripts[3];
         wounded.health = 100;
         near.health = 100;
@@ -96,7 +79,7 @@ public class PartyMemberTests
     {
         for (int hero = 0; hero < 8; hero++)
         {
-            var mb = Battle(hero);
+            var mb = BattleLayout.QuietBattle(new[] { hero });
             var leader = mb.playerScripts[0];
             var foe = BattleLayout.Foe(mb, 0, leader.myTransform.position + new Vector3(1.2f, 0, 0));
             if (leader.characterClass == 7)
@@ -127,7 +110,7 @@ public class PartyMemberTests
     [Fact]
     public void HeroDiesAndTheDefeatStartsWhenAllAreDead()
     {
-        var mb = Battle(0, 1);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
         PartyMember shepherd = mb.playerScripts[0], lucille = mb.playerScripts[1];
         var foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
         BattleLayout.Drag(mb, shepherd.myTransform.position, foe.myTransform.position);
@@ -154,7 +137,7 @@ public class PartyMemberTests
     [Fact]
     public void DamageToAHeroTakesDefenseKeepsThreeAndWardBlocks()
     {
-        var mb = Battle(0);
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         var hero = mb.playerScripts[0];
         var foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
         hero.defense = 20;
@@ -171,7 +154,7 @@ public class PartyMemberTests
     [Fact]
     public void HealsStopAtMaxHealthAndSkipTheDead()
     {
-        var mb = Battle(0, 1);
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
         PartyMember hero = mb.playerScripts[0], healer = mb.playerScripts[1];
         hero.health = hero.maxHealth - 5;
         hero.heal(50, healer);
@@ -184,7 +167,7 @@ public class PartyMemberTests
     [Fact]
     public void MeleeSlotsOnAHeroPairUpAndCollapseWhenFreed()
     {
-        var mb = Battle(0);
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
         var hero = mb.playerScripts[0];
         Vector3 left = hero.myTransform.position - new Vector3(1, 0, 0);
         EnemyScript a = BattleLayout.Foe(mb, 0, left), b = BattleLayout.Foe(mb, 1, left), c = BattleLayout.Foe(mb, 2, left + new Vector3(2, 0, 0));
