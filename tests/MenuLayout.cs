@@ -235,6 +235,20 @@ public class MenuLayout
 		Host.Frame();
 	}
 
+	// Taps until the tutorial prompt is hidden; returns the prompts shown on the way.
+	public string StepTutorial()
+	{
+		string shown = Brain.tutorialTextText.text;
+		while (Brain.activeMenu == 9)
+		{
+			Tap(new Vector3(500, 400, 0));
+			if (Brain.activeMenu == 9) shown += " " + Brain.tutorialTextText.text;
+		}
+		Xunit.Assert.Equal(10, Brain.tutorialText.localPosition.y);
+		Xunit.Assert.False(Brain.tutorialTextBG.enabled);
+		return shown;
+	}
+
 	/// <summary>
 	/// A mouse drag from one object to another: press, move past the drag threshold, release.
 	/// </summary>

@@ -317,10 +317,11 @@ public class MenuScreenTests
 		Assert.Equal(new[] { "???", "You have not reached this location yet." }, new[] { b.levelNameText.myText, b.levelDescText.myText });
 		Assert.Equal(8, b.battleButton.position.y);
 
-		// The arena explains itself on the first visit only.
+		// The arena explains itself (prompts 14 to 16) on the first visit only.
 		m.Tap(b.mapIcons[3]);
 		Assert.Equal(9, b.activeMenu);
-		for (int i = 0; i < 3; i++) MenuLayout.Tap(new Vector3(500, 400, 0));
+		Assert.Equal("tutorial14 tutorial15 tutorial16", m.StepTutorial());
+		Assert.Equal(5, b.activeMenu);
 		m.Tap(b.mapIcons[3]);
 		Assert.Equal(5, b.activeMenu);
 		Assert.Equal("The crowd wants blood.  High score: 0", b.levelDescText.myText);

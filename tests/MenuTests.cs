@@ -143,20 +143,6 @@ public class MenuTests
 		Assert.Equal(new object[] { true, 2, 1f }, new object[] { m.DB.soundEnabled, PlayerPrefs.GetInt("soundEnabled"), b.sounds[3].volume });
 	}
 
-	// Taps until the tutorial prompt is hidden; returns the prompts shown on the way.
-	static string StepTutorial(MenuLayout m)
-	{
-		string shown = m.Brain.tutorialTextText.text;
-		while (m.Brain.activeMenu == 9)
-		{
-			MenuLayout.Tap(new Vector3(500, 400, 0));
-			if (m.Brain.activeMenu == 9) shown += " " + m.Brain.tutorialTextText.text;
-		}
-		Assert.Equal(10, m.Brain.tutorialText.localPosition.y);
-		Assert.False(m.Brain.tutorialTextBG.enabled);
-		return shown;
-	}
-
 	[Fact]
 	public void TownBuildingsOpenTheirScreensWithAFirstVisitTutorialAndHomeReturnsToTheSaves()
 	{
@@ -177,7 +163,7 @@ public class MenuTests
 				Host.Seconds(0.3f);
 				Assert.Equal(b.x, m.Camera.transform.position.x);
 				Assert.Equal(visit == 1 && b.tutorial != "" ? 9 : b.menu, m.Brain.activeMenu);
-				if (m.Brain.activeMenu == 9) Assert.Equal(b.tutorial, StepTutorial(m));
+				if (m.Brain.activeMenu == 9) Assert.Equal(b.tutorial, m.StepTutorial());
 				Assert.Equal(b.menu, m.Brain.activeMenu);
 				m.Tap("exit" + (b.name == "battle" ? "map" : b.name));
 				Host.Seconds(0.3f);
@@ -198,30 +184,23 @@ public class MenuTests
 	[Fact]
 	public void TutorialPromptsStepThroughTheirChainsAndCloseAtTheEnd()
 	{
-		// Back from the tutorial battle, prompt 0 opens. The building chains are in the town test.
+		// Back from the tutorial battle, prompt 0 opens. The building chains are in the town test,
+		// the arena's in the map test.
 		Host.Reset();
 		MenuLayout m = MenuLayout.Build(db => { db.freshBoot = false; db.tutorial = true; });
 		Host.Frame();
 		Assert.Equal(9, m.Brain.activeMenu);
 		Assert.Equal(0.7f, m.Brain.tutorialText.localPosition.y);
-		Assert.Equal("tutorial0 tutorial1", StepTutorial(m));
+		Assert.Equal("tutorial0 tutorial1", m.StepTutorial());
 		Assert.Equal(0, m.Brain.activeMenu);
 		Assert.False(m.DB.tutorial);
-
-		// The arena's first visit on the map: prompts 14 to 16, then the map again.
-		m.DB.levelDB[0].whichLevel[1].complete = true;
-		m.Tap("battle");
-		Host.Seconds(0.3f);
-		m.Tap(m.Brain.mapIcons[3]);
-		Assert.Equal("tutorial14 tutorial15 tutorial16", StepTutorial(m));
-		Assert.Equal(5, m.Brain.activeMenu);
 
 		// The level-5 reminder opens once a party member reaches level 5; back from the next
 		// battle it stays shut.
 		Host.Reset();
 		m = MenuLayout.Build(db => { db.freshBoot = false; db.partyDB[1].level = 5; });
 		Host.Frame();
-		Assert.Equal("tutorial13", StepTutorial(m));
+		Assert.Equal("tutorial13", m.StepTutorial());
 		Assert.Equal(0, m.Brain.activeMenu);
 		Host.RegisterLevel(1, () => m = MenuLayout.Build());
 		Application.LoadLevel(1);
