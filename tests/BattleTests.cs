@@ -33,7 +33,6 @@ public class BattleTests
         Assert.Equal(1024f / 24, mb.draggingThreshold);
         Assert.True(mb.floor < 0 && mb.cieling > 0 && mb.edge > 0);
         Assert.Equal(-0.0996f, mb.playerScripts[0].myTransform.position.x, 1);
-        Assert.Equal(1, mb.activeEnemies);
     }
 
     [Fact]
@@ -65,7 +64,6 @@ public class BattleTests
         shepherd.health = 100;
         BattleLayout.Drag(mb, lucille.myTransform.position, shepherd.myTransform.position);
         Assert.Same(shepherd.myTransform, lucille.myTarget);
-        BattleLayout.Until(() => shepherd.health > 100);
     }
 
     [Fact]

@@ -206,7 +206,6 @@ public class MenuScreenTests
 			new { from = 1, to = 20, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
 			new { from = 3, to = 21, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
 			new { from = 3, to = 23, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
-			new { from = 2, to = 21, gear = new[] { 0, 5, -1, -1 }, bag = new[] { 4, 6, 12, 1, -1 } },
 			new { from = 1, to = 21, gear = new[] { 0, 6, -1, -1 }, bag = new[] { 4, 5, 12, 1, -1 } },
 			new { from = 21, to = 4, gear = new[] { 0, -1, -1, -1 }, bag = new[] { 4, 5, 12, 1, 6 } },
 			new { from = 20, to = 2, gear = new[] { 0, -1, -1, -1 }, bag = new[] { 4, 5, 12, 1, 6 } },

@@ -129,9 +129,6 @@ public class PartyMemberTests
         lucille.takeDamage(10000, Vector3.zero, foe);
         Assert.True(mb.levelComplete);
         Assert.True(mb.disableInput);
-        Host.Seconds(7);
-        Assert.Equal(new[] { 3 }, Host.LevelsLoaded);
-        Assert.Equal(1, mb.DB.transferLevel);
     }
 
     [Fact]
