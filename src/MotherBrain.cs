@@ -3431,7 +3431,7 @@ public class MotherBrain : MonoBehaviour
 	{
 		for(var i = (whichType - 1) * 6; i < whichType * 6; i++)
 		{
-			if(enemyScripts[i] && enemyScripts[i].myTransform.position.x == 10 && enemyScripts[i].spawn())
+			if(enemyScripts[i] && enemyScripts[i].spawn())
 			{
 				enemyScripts[i].myTransform.position = where;
 				activeEnemies++;
