@@ -161,7 +161,6 @@ public partial class PartyMember : MonoBehaviour {
 				tempAllyScript = motherBrain.playerScripts[i];
 				if(tempAllyScript && tempAllyScript.health > 0 && (special >= 200 || tempAllyScript == buffTarget)) {
 					tempAllyScript.buffs[special % 100] = motherBrain.buffDurations[special % 100];
-					tempAllyScript.mostRecentBuff = special % 100;
 					if(special % 100 == 12) tempAllyScript.directHealHotMagnitude = power*motherBrain.buffMagnitudes[12];
 					if(special % 100 == 19) tempAllyScript.bardHotMagnitude = power*motherBrain.buffMagnitudes[19];
 					tempAllyScript.pulse();
