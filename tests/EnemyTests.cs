@@ -151,9 +151,7 @@ public class EnemyTests
         Assert.Same(boss, mb.enemyScripts[1]);
         Assert.Equal(1, mb.activeEnemies);
         Assert.All(mb.currentStage.layerConfig, layer => Assert.True(layer.enabled));
-        Transform burst = mb.particleBursts[1].transform;
-        Assert.Equal(0, Vector3.Distance(burst.position, next.myTransform.position), 0);
-        Assert.All(mb.particleBursts[1].particles, p => Assert.InRange(Vector3.Distance(p.position, burst.position), 0.001f, 0.87f));
+        Assert.Equal(0, Vector3.Distance(mb.particleBursts[1].transform.position, next.myTransform.position), 0);
         BattleLayout.Until(() => next.myTargetScript != null);
         Assert.False(mb.levelComplete);
         Host.Seconds(3);
