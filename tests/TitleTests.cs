@@ -3,11 +3,6 @@ using Xunit;
 
 public class TitleTests
 {
-    static Database NewDatabase()
-    {
-        return new GameObject("**DATABASE").AddComponent<Database>();
-    }
-
     [Fact]
     public void FadeEndsInLoadingTheMenu()
     {
@@ -37,7 +32,7 @@ public class TitleTests
         foreach (bool enabled in new[] { true, false })
         {
             Host.Reset();
-            NewDatabase().musicEnabled = enabled;
+            new GameObject("**DATABASE").AddComponent<Database>().musicEnabled = enabled;
             var go = new GameObject("music");
             var source = go.AddComponent<AudioSource>();
             go.AddComponent<TitleMusic>().music = source;
