@@ -189,11 +189,10 @@ namespace UnityEngine
 		}
 	}
 
-	// Perspective (vertical fieldOfView) or orthographic, looking along its transform's forward.
+	// Perspective (vertical fieldOfView), looking along its transform's forward.
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, orthographicSize = 5, nearClipPlane = 0.3f;
-		public bool orthographic;
+		public float fieldOfView = 60, nearClipPlane = 0.3f;
 
 		public static Camera main
 		{
@@ -205,7 +204,7 @@ namespace UnityEngine
 		}
 
 		float Aspect { get { return (float)Screen.width / Screen.height; } }
-		float HalfHeight(float depth) { return orthographic ? orthographicSize : depth * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2); }
+		float HalfHeight(float depth) { return depth * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2); }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
@@ -227,7 +226,7 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 s)
 		{
 			Vector3 start = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
-			Vector3 dir = orthographic ? transform.forward : ScreenToWorldPoint(new Vector3(s.x, s.y, 1)) - start;
+			Vector3 dir = ScreenToWorldPoint(new Vector3(s.x, s.y, 1)) - start;
 			return new Ray(start, dir);
 		}
 	}

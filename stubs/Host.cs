@@ -55,7 +55,6 @@ namespace UnityEngine
 			iPhoneKeyboard.autorotateToPortrait = iPhoneKeyboard.autorotateToPortraitUpsideDown = true;
 			iPhoneKeyboard.autorotateToLandscapeLeft = iPhoneKeyboard.autorotateToLandscapeRight = true;
 			RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
-			Application.loadedLevel = 0;
 			Random.rng = new System.Random(0);
 			PlayerPrefs.values.Clear();
 			prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
@@ -159,7 +158,6 @@ namespace UnityEngine
 				loadPending = false;
 				int index = LoadRequested.Value;
 				foreach (GameObject go in objects.ToList()) if (!go.transform.root.gameObject.dontDestroy) Kill(go);
-				Application.loadedLevel = index;
 				LevelsLoaded.Add(index);
 				Action build;
 				if (levels.TryGetValue(index, out build)) Scene(build);
