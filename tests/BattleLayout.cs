@@ -180,12 +180,18 @@ public static class BattleLayout
         hero.myEffectNames = Many(HeroEffects, i => i == 0 && hero.AIType == 2 ? "Effects/bolt" : "Effects/hit");
         hero.myEffectPrereqs = new int[HeroEffects];
         hero.mySounds = Many(HeroSounds, i => Sound(go.transform));
-        hero.meleePositions = new[] {
-            new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0.3f),
-            new Vector3(-0.5f, 0, -0.3f), new Vector3(0.5f, 0, 0.3f), new Vector3(0.5f, 0, -0.3f) };
+        hero.meleePositions = MeleePositions();
         hero.meleeOccupants = new EnemyScript[6];
         hero.remainingSHBurn = new EnemyScript[1];
         return go;
+    }
+
+    // The six melee slots around a fighter: the two sides, then a pair behind each side.
+    static Vector3[] MeleePositions()
+    {
+        return new[] {
+            new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0.3f),
+            new Vector3(-0.5f, 0, -0.3f), new Vector3(0.5f, 0, 0.3f), new Vector3(0.5f, 0, -0.3f) };
     }
 
     // An enemy, parked at x 10 with health 0 like the pool; melee, walks in from the right.
@@ -204,9 +210,7 @@ public static class BattleLayout
         enemy.myEffectsPrefabs = Many(4, i => ((GameObject)Resources.Load("Effects/hit")).transform);
         enemy.myEffects = new EffectScript[4];
         enemy.mySounds = Many(7, i => Sound(go.transform));
-        enemy.meleePositions = new[] {
-            new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0.3f),
-            new Vector3(-0.5f, 0, -0.3f), new Vector3(0.5f, 0, 0.3f), new Vector3(0.5f, 0, -0.3f) };
+        enemy.meleePositions = MeleePositions();
         enemy.meleeOccupants = new PartyMember[6];
         enemy.specialMoves = new SpecialMove[0];
         return go;
