@@ -552,11 +552,10 @@ public partial class MenuBrain : MonoBehaviour
                         ly.sounds[0].Play();
                         ly.itemResetTimer = 0.35f;
                         // On a failed drop the icon flies back to the origin slot for 0.35
-                        // seconds. whichSlotSelected then takes the last whichSlotToDrop value.
+                        // seconds, and the selection stays on that slot.
                         ly.tempTransform = (UnityEngine.Transform)ly.inventoryIcons2[ly.whichSlotSelected].GetComponent(typeof(UnityEngine.Transform));
                         ly.select.position = ly.tempTransform.position;
                         ly.oldSlot = ly.whichSlotSelected;
-                        ly.whichSlotSelected = ly.whichSlotToDrop;
                     }
 
                     ly.touchState = 0;

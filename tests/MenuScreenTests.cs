@@ -99,6 +99,23 @@ public class MenuScreenTests
 	}
 
 	[Fact]
+	public void MerchantFailedDropKeepsTheHeldItemSelected()
+	{
+		MenuLayout m = Town(db => db.itemDB[24].sellPrice = 45);
+		Database db = m.DB;
+		Open(m, "merchant");
+		// Slot 1's item let go over nothing flies back and stays the one sold.
+		Transform nothing = new GameObject("nothing").transform;
+		nothing.position = new Vector3(MenuLayout.Screens["merchant"] + 5.5f, -4.5f, 0);
+		m.Drag(m["inventoryIcons2_1"], nothing);
+		Host.Seconds(0.5f);
+		m.Tap(m.Brain.vendorButton);
+		m.Tap("vendorWindowOkay");
+		Host.Seconds(0.3f);
+		Assert.Equal(new[] { 122, 5, -1 }, new[] { db.gold, db.inventory[0], db.inventory[1] });
+	}
+
+	[Fact]
 	public void AcademyPicksSkillsOfTheTiersTheHerosLevelOpens()
 	{
 		MenuLayout m = Town(db => { db.partyDB[0].level = 14; db.partyDB[1].level = 30; });
