@@ -9,7 +9,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float time { get { return (float)Host.time; } }
 		public static float timeScale = 1;
 	}
 
@@ -26,8 +25,9 @@ namespace UnityEngine
 	{
 		public static int touchCount { get { return Host.touches.Count; } }
 		public static Touch GetTouch(int index) { return Host.touches[index]; }
-		public static Vector3 mousePosition { get { return Host.mousePos; } }
-		public static bool GetMouseButton(int button) { return button == 0 && Host.mouseHeld; }
+		// As on a touch screen, the first touch is also mouse button 0, and its end a button-up.
+		public static Vector3 mousePosition { get { return Host.touches.Count > 0 ? (Vector3)Host.touches[0].position : Host.mousePos; } }
+		public static bool GetMouseButton(int button) { return button == 0 && (Host.mouseHeld || Host.touches.Count > 0); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Host.frameMouseUp; }
 		public static bool GetKey(string name) { return Host.keysHeld.Contains(name) || Host.frameKeysDown.Contains(name); }
 		public static bool GetKeyDown(string name) { return Host.frameKeysDown.Contains(name); }
@@ -122,11 +122,8 @@ namespace UnityEngine
 		static void Set(string key, object value) { values[key] = value; Save(); }
 
 		public static int GetInt(string key) { return Get(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
 		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }

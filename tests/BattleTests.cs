@@ -139,6 +139,21 @@ public class BattleTests
         Assert.Equal(1, mb.DB.transferLevel);
     }
 
+    [Fact]
+    public void TouchesAlonePauseResumeAndSurrender()
+    {
+        var mb = BattleLayout.QuietBattle(new[] { 0, 1 });
+        BattleLayout.Tap(mb, mb.pauseTransform.position);
+        Assert.Equal(0, Time.timeScale);
+        BattleLayout.Tap(mb, GameObject.Find("okay").transform.position);
+        Assert.Equal(new[] { 1f, 10f }, new[] { Time.timeScale, mb.pauseScreen.localPosition.y });
+
+        mb = BattleLayout.QuietBattle(new[] { 0, 1 });
+        BattleLayout.Tap(mb, mb.pauseTransform.position);
+        BattleLayout.Tap(mb, GameObject.Find("cancel").transform.position);
+        Assert.True(mb.playerScripts[0].flee && mb.playerScripts[1].flee);
+    }
+
     // Kills every enemy on the field each frame until done() holds.
     static void Slay(MotherBrain mb, System.Func<bool> done, float seconds = 60)
     {
