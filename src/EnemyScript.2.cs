@@ -84,9 +84,9 @@ public partial class EnemyScript : MonoBehaviour {
 			}
 			// Must run after health changes so the green bar reflects the new value.
 			updateHealthBar(0);//0 means keep it flipped the way it is
-			// Layer 11 marks a finished corpse, so this check stops a dead enemy from dying again
-			// and restarting its death coroutine.
-			if(health <= 0 && myTransform.gameObject.layer != 11) {//same as myCollider.enabled = false;
+			// AIState -100 marks a death under way and layer 11 a finished corpse, so a hit on a
+			// falling or dead enemy does not start its death coroutine again.
+			if(health <= 0 && myTransform.gameObject.layer != 11 && AIState != -100) {//same as myCollider.enabled = false;
 				if(specialDeath == 0) {
 					// Faces the body along the hit direction, and the bar is flipped to match. A
 					// zero x force counts as the negative side.
@@ -243,11 +243,13 @@ public partial class EnemyScript : MonoBehaviour {
 	}//die
 	
 	/// <summary>
-	/// Same fall as die(), but AIState is left alone.
+	/// Same fall as die(), spawning the smaller oozes on the way down.
 	/// </summary>
 	public virtual IEnumerator oozeBossSplit() {
 		myAnimation.Stop("die");
 		myAnimation.Play("die");
+		
+		AIState = -100;
 		
 		myTransform.localScale = new Vector3(myTransform.localScale.x, myTransform.localScale.y, 1f);
 		

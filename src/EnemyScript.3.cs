@@ -191,15 +191,12 @@ public partial class EnemyScript : MonoBehaviour {
 			yield return new WaitForSeconds(0.06f);
 		}
 		
-		// A death started twice (a hit during the fall) parks and counts once.
-		if(myTransform.position.x != 10) {
-			myTransform.position = new Vector3(10, 0, myTransform.position.z);
-			myTransform.rotation = new Quaternion(0, myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
-			health = 0;
-			motherBrain.activeEnemies--;
-			motherBrain.totalKills++;
-			motherBrain.updateScore();
-		}
+		myTransform.position = new Vector3(10, 0, myTransform.position.z);
+		myTransform.rotation = new Quaternion(0, myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		health = 0;
+		motherBrain.activeEnemies--;
+		motherBrain.totalKills++;
+		motherBrain.updateScore();
 	}
 	
 	/// <summary>

@@ -159,6 +159,27 @@ public class EnemyTests
     }
 
     [Fact]
+    public void GoblinBossHitWhileItFallsDiesOnce()
+    {
+        var mb = BattleLayout.QuietBattle(new[] { 4, 0 });
+        EnemyScript boss = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
+        boss.specialDeath = 1;
+        foreach (PartyMember hero in new[] { mb.playerScripts[0], mb.playerScripts[1] })
+            BattleLayout.Drag(mb, hero.myTransform.position, boss.myTransform.position);
+        BattleLayout.Until(() => boss.health < boss.maxHealth);
+
+        // The melee heroes keep swinging at the falling body, and a bolt lands on it.
+        boss.takeDamage(10000, Vector3.zero, mb.playerScripts[1]);
+        Host.Seconds(0.5f);
+        boss.takeDamage(50, Vector3.zero, mb.playerScripts[0]);
+        BattleLayout.Until(() => boss.myTransform.position.x == 10);
+        Assert.Equal("boss5(Clone)", mb.enemyScripts[0].name);
+        Assert.Same(boss, mb.enemyScripts[1]);
+        // The boss came in without a count (Foe); the follow-up counts in, the boss out once.
+        Assert.Equal(new[] { 0, 1 }, new[] { mb.activeEnemies, mb.totalKills });
+    }
+
+    [Fact]
     public void EnemyBoltHurtsAHeroAndAHerosBoltCleavesAndPoisonsEnemies()
     {
         var mb = BattleLayout.QuietBattle(new[] { 3, 0 }, db => db.partyDB[3].passives = new[] { 1, 0, 0, 0 });
