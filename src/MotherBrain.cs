@@ -2428,6 +2428,13 @@ public class MotherBrain : MonoBehaviour
 					enemyScripts[7].spawn();
 					enemyScripts[7].power = 115;
 					enemyScripts[7].myTransform.position = new Vector3(0, 0, -1);
+					// The goblin goes for the second ally, whose hurt state 28 waits for.
+					if(enemyScripts[7].myTargetScript != null)
+						enemyScripts[7].myTargetScript.purgePosition(enemyScripts[7].meleeSlot);
+					enemyScripts[7].myTargetScript = playerScripts[1];
+					enemyScripts[7].myTarget = playerScripts[1].myTransform;
+					enemyScripts[7].meleeSlot = playerScripts[1].requestPosition(0, enemyScripts[7]);
+					enemyScripts[7].AIState = 0;
 					
 					playerScripts[0].power = 90;
 					

@@ -303,9 +303,10 @@ public class BattleTests
         drag(lucille, shepherd.myTransform.position);
         BattleLayout.Until(at(23), 90);
         for (int n = 24; n <= 28; n++) click(n);
-        // The goblin's first pick is random; the dialog has it go for Lucille.
+        // On this stream (Host.Reset's seed 0) the goblin's own pick would be Shepherd; the
+        // tutorial sends it at Lucille.
         var goblin = mb.enemyScripts[7];
-        while (goblin.myTargetScript != lucille) goblin.acquireRandomTarget();
+        Assert.Same(lucille, goblin.myTargetScript);
         BattleLayout.Until(at(29), 30);
         click(30);
         click(31);
