@@ -25,7 +25,7 @@ namespace UnityEngine
 	{
 		public static int touchCount { get { return Host.touches.Count; } }
 		public static Touch GetTouch(int index) { return Host.touches[index]; }
-		// As on a touch screen, the first touch is also mouse button 0, and its end a button-up.
+		// As on a touch screen, the first touch is also mouse button 0 while it is down.
 		public static Vector3 mousePosition { get { return Host.touches.Count > 0 ? (Vector3)Host.touches[0].position : Host.mousePos; } }
 		public static bool GetMouseButton(int button) { return button == 0 && (Host.mouseHeld || Host.touches.Count > 0); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Host.frameMouseUp; }
