@@ -265,6 +265,9 @@ public class BattleTests
             Assert.Equal(n, mb.tutorialState);
         };
         System.Action<PartyMember, Vector3> drag = (hero, to) => BattleLayout.Drag(mb, hero.myTransform.position, to);
+        // A point on a hero's far side from another, for when the two stand close.
+        System.Func<PartyMember, PartyMember, Vector3> apart = (hero, other) =>
+            hero.myTransform.position + (hero.myTransform.position - other.myTransform.position).normalized * 0.25f;
         Assert.True(shepherd.health < shepherd.maxHealth);
 
         BattleLayout.Until(at(2));
@@ -300,7 +303,8 @@ public class BattleTests
         Assert.Equal(20, mb.tutorialState);
         click(21);
         click(22);
-        drag(lucille, shepherd.myTransform.position);
+        // Shepherd let go of the dummy where it fell, beside Lucille.
+        BattleLayout.Drag(mb, apart(lucille, shepherd), apart(shepherd, lucille));
         BattleLayout.Until(at(23), 90);
         for (int n = 24; n <= 28; n++) click(n);
         // On this stream (Host.Reset's seed 0) the goblin's own pick would be Shepherd; the
@@ -313,7 +317,7 @@ public class BattleTests
         drag(shepherd, goblin.myTransform.position);
         BattleLayout.Until(at(32), 60);
         for (int n = 33; n <= 37; n++) click(n);
-        BattleLayout.Tap(mb, lucille.myTransform.position);
+        BattleLayout.Tap(mb, apart(lucille, shepherd));
         Assert.Equal(38, mb.tutorialState);
         click(39);
         Assert.Same(mb.classIcons[0], mb.currentIcons[0]);

@@ -180,6 +180,24 @@ public class EnemyTests
     }
 
     [Fact]
+    public void EnemyKilledUnderTwoMeleeHeroesReachesItsPoolOnce()
+    {
+        var mb = BattleLayout.QuietBattle(new[] { 0, 7 });
+        EnemyScript foe = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f));
+        PartyMember[] heroes = { mb.playerScripts[0], mb.playerScripts[1] };
+        foreach (PartyMember hero in heroes)
+            BattleLayout.Drag(mb, hero.myTransform.position, foe.myTransform.position);
+        BattleLayout.Until(() => foe.health < foe.maxHealth);
+
+        // Shepherd and Vex swing often enough to keep a falling body from fading, were they to
+        // stay on it.
+        foe.takeDamage((int)foe.health, Vector3.zero, heroes[1]);
+        BattleLayout.Until(() => heroes[0].myTarget == null && heroes[1].myTarget == null, 1);
+        BattleLayout.Until(() => foe.myTransform.position.x == 10);
+        Assert.Equal(1, mb.totalKills);
+    }
+
+    [Fact]
     public void EnemyBoltHurtsAHeroAndAHerosBoltCleavesAndPoisonsEnemies()
     {
         var mb = BattleLayout.QuietBattle(new[] { 3, 0 }, db => db.partyDB[3].passives = new[] { 1, 0, 0, 0 });
