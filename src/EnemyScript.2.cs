@@ -211,10 +211,9 @@ public partial class EnemyScript : MonoBehaviour {
 		myTransform.localScale = new Vector3(myTransform.localScale.x, myTransform.localScale.y, 1f);
 		
 		yield return new WaitForSeconds(0.1f);
-		// This compares raw quaternion x, which lies in [-1, 1], against -90, so the condition
-		// never goes false while x stays in that range.
-		while(myTransform.rotation.x > -90) {
-			myTransform.rotation = new Quaternion(myTransform.rotation.x - (Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f), myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		for(float fall = 0, step; fall < 90; fall += step) {//tips over backwards, 90 degrees about x
+			step = Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f;
+			myTransform.rotation = myTransform.rotation * Quaternion.Euler(-step, 0, 0);
 			myTransform.position += new Vector3(Random.Range(-0.02f, 0.02f), 0, Random.Range(0, -0.02f))
 				+ new Vector3(0.02f * MathVectorFunctions.posNeg(myTransform.localScale.x), 0, 0);
 			
@@ -256,8 +255,9 @@ public partial class EnemyScript : MonoBehaviour {
 		var b = 0;
 		
 		yield return new WaitForSeconds(0.1f);
-		while(myTransform.rotation.x > -90) {
-			myTransform.rotation = new Quaternion(myTransform.rotation.x - (Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f), myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		for(float fall = 0, step; fall < 90; fall += step) {//tips over backwards, 90 degrees about x
+			step = Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f;
+			myTransform.rotation = myTransform.rotation * Quaternion.Euler(-step, 0, 0);
 			myTransform.position += new Vector3(Random.Range(-0.02f, 0.02f), 0, Random.Range(0, -0.02f))
 				+ new Vector3(0.02f * MathVectorFunctions.posNeg(myTransform.localScale.x), 0, 0);
 			
@@ -305,8 +305,9 @@ public partial class EnemyScript : MonoBehaviour {
 		GameObject g;
 		
 		yield return new WaitForSeconds(0.1f);
-		while(myTransform.rotation.x > -90) {
-			myTransform.rotation = new Quaternion(myTransform.rotation.x - (Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f), myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		for(float fall = 0, step; fall < 90; fall += step) {//tips over backwards, 90 degrees about x
+			step = Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f;
+			myTransform.rotation = myTransform.rotation * Quaternion.Euler(-step, 0, 0);
 			myTransform.position += new Vector3(Random.Range(-0.02f, 0.02f), 0, Random.Range(0, -0.02f))
 				+ new Vector3(0.02f * MathVectorFunctions.posNeg(myTransform.localScale.x), 0, 0);
 			
@@ -368,8 +369,9 @@ public partial class EnemyScript : MonoBehaviour {
 		myTransform.localScale = new Vector3(myTransform.localScale.x, myTransform.localScale.y, 1f);
 		
 		yield return new WaitForSeconds(0.1f);
-		while(myTransform.rotation.x > -90) {
-			myTransform.rotation = new Quaternion(myTransform.rotation.x - (Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f), myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		for(float fall = 0, step; fall < 90; fall += step) {//tips over backwards, 90 degrees about x
+			step = Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f;
+			myTransform.rotation = myTransform.rotation * Quaternion.Euler(-step, 0, 0);
 			myTransform.position += new Vector3(Random.Range(-0.02f, 0.02f), 0, Random.Range(0, -0.02f))
 				+ new Vector3(0.02f * MathVectorFunctions.posNeg(myTransform.localScale.x), 0, 0);
 			
@@ -405,8 +407,9 @@ public partial class EnemyScript : MonoBehaviour {
 		myTransform.localScale = new Vector3(myTransform.localScale.x, myTransform.localScale.y, 1f);
 		
 		yield return new WaitForSeconds(0.1f);
-		while(myTransform.rotation.x > -90) {
-			myTransform.rotation = new Quaternion(myTransform.rotation.x - (Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f), myTransform.rotation.y, myTransform.rotation.z, myTransform.rotation.w);
+		for(float fall = 0, step; fall < 90; fall += step) {//tips over backwards, 90 degrees about x
+			step = Random.Range(0.3f, 0.8f) + Time.deltaTime * 7f;
+			myTransform.rotation = myTransform.rotation * Quaternion.Euler(-step, 0, 0);
 			myTransform.position += new Vector3(Random.Range(-0.02f, 0.02f), 0, Random.Range(0, -0.02f))
 				+ new Vector3(0.02f * MathVectorFunctions.posNeg(myTransform.localScale.x), 0, 0);
 			

@@ -115,9 +115,12 @@ namespace UnityEngine
 				return Axis(axis.normalized, 180);
 			}
 			Vector3 c = Vector3.Cross(f, t);
-			Quaternion q = new Quaternion(c.x, c.y, c.z, 1 + d);
-			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+			return new Quaternion(c.x, c.y, c.z, 1 + d).normalized;
+		}
+
+		internal Quaternion normalized
+		{
+			get { float n = (float)Math.Sqrt(x * x + y * y + z * z + w * w); return new Quaternion(x / n, y / n, z / n, w / n); }
 		}
 	}
 

@@ -144,7 +144,8 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return up == null ? localRot : up.rotation * localRot; }
-			set { localRot = up == null ? value : Quaternion.Inverse(up.rotation) * value; }
+			// Kept as a unit quaternion, as on the engine.
+			set { value = value.normalized; localRot = up == null ? value : Quaternion.Inverse(up.rotation) * value; }
 		}
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
