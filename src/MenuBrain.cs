@@ -328,6 +328,7 @@ public partial class MenuBrain : MonoBehaviour
 		}
 		
 		public virtual void Update() {
+				orientScreen();
 				// Each branch starts a new coroutine every frame. A handler that yields keeps
 				// running next to the ones started later, and they all share fields such as
 				// tempTransform.

@@ -526,6 +526,7 @@ public class MotherBrain : MonoBehaviour
     
     public virtual void Update ()
     {
+		orientScreen();
 		// initialDelay counts down once. Entrance, music and all control begin only after it
 		// reaches zero.
 		if(initialDelay > 0)

@@ -333,6 +333,27 @@ public class BattleTests
         Assert.Equal(1, mb.DB.transferLevel);
     }
 
+    [Fact]
+    public void MenuAndBattleTurnTheScreenWithTheDeviceBetweenTheLandscapeSides()
+    {
+        Host.Reset();
+        MenuLayout.Build();
+        Turn(DeviceOrientation.LandscapeRight, ScreenOrientation.LandscapeRight);
+        Turn(DeviceOrientation.Portrait, ScreenOrientation.LandscapeRight);
+
+        Battle();
+        Turn(DeviceOrientation.LandscapeRight, ScreenOrientation.LandscapeRight);
+        Turn(DeviceOrientation.FaceUp, ScreenOrientation.LandscapeRight);
+        Turn(DeviceOrientation.LandscapeLeft, ScreenOrientation.LandscapeLeft);
+    }
+
+    static void Turn(DeviceOrientation device, ScreenOrientation screen)
+    {
+        Host.deviceOrientation = device;
+        Host.Frame();
+        Assert.Equal(screen, Screen.orientation);
+    }
+
     // ---- the rules ----
 
     [Fact]
