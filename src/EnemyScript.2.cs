@@ -115,7 +115,7 @@ public partial class EnemyScript : MonoBehaviour {
 				} else if(specialDeath == 4) {
 					StartCoroutine( lichBossDeath() );
 				} else if(specialDeath == 5) {//this one can only take place if you are killing the 2 parts of the ogre at the same time
-					motherBrain.enemyScripts[0].maxHealth -= 1500;
+					motherBrain.enemyScripts[0].health -= 1500;
 					motherBrain.enemyScripts[1].health -= 1500;
 					StartCoroutine(die());
 				} else {
@@ -269,9 +269,8 @@ public partial class EnemyScript : MonoBehaviour {
 			myEffects[1].myRenderer.material.color = myRenderer.material.color;
 			b++;
 			
-			// Once b reaches 60, two enemies of type 3 spawn 0.6 to either side on every later
-			// frame for as long as this loop runs.
-			if(b >= 60) {
+			// When b reaches 60, two enemies of type 3 spawn once, 0.6 to either side.
+			if(b == 60) {
 				motherBrain.spawnEnemy(3, new Vector3(myTransform.position.x + 0.6f, 0, myTransform.position.z - 0.2f));
 				motherBrain.spawnEnemy(3, new Vector3(myTransform.position.x - 0.6f, 0, myTransform.position.z - 0.2f));
 			}
@@ -745,7 +744,7 @@ public partial class EnemyScript : MonoBehaviour {
 					AIState = -1;
 				} else if(spawningStyle == 4) {//from left side
 					myTransform.position = new Vector3(-motherBrain.edge - 1, 0, Random.Range(motherBrain.floor, motherBrain.cieling));//better not be too close to the party or you will jump down and stuff
-					setLocalScaleX(myTransform, 1);
+					setLocalScaleX(myTransform, -1);
 					gameObject.layer = 10;//pick up
 					health = maxHealth;
 					acquireRandomTarget();

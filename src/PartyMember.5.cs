@@ -36,9 +36,9 @@ public partial class PartyMember : MonoBehaviour{
                 myAnimation.Play("attack");
                 yield return new WaitForSeconds(meleeOffset);
                 triedToCollide = false;
-                // Marks the pending class 8 flurry. The strike below runs only while this is still
-                // 3.
-                AIState = 3;
+                // A buffs[1] wind-up marks the pending class 8 flurry. The strike below runs only
+                // while this is still 3; buffs 8 and 9 keep state 2 for their own strikes.
+                if (buffs[1] > 0) AIState = 3;
             }
             else
             {

@@ -127,7 +127,22 @@ public class EnemyTests
         Assert.Equal(mb.enemyScripts[12].maxHealth, mb.enemyScripts[12].health);
         Assert.Same(boss.myTransform, boss.myEffects[2].myParent);
         BattleLayout.Until(() => boss.myTransform.position.x == 10);
-        Assert.Equal(6 - 1, mb.activeEnemies);
+        Assert.Equal(2 - 1, mb.activeEnemies);
+        Assert.Equal(10, mb.enemyScripts[14].myTransform.position.x);
+    }
+
+    [Fact]
+    public void OgrePartKilledWithTheOtherTakesFifteenHundredFromTheHealthOfBoth()
+    {
+        var mb = BattleLayout.QuietBattle(new[] { 0 });
+        EnemyScript first = BattleLayout.Foe(mb, 0, new Vector3(1.5f, 0, 0.6f)), second = BattleLayout.Foe(mb, 1, new Vector3(2.5f, 0, 0.6f));
+        first.maxHealth = 3000;
+        first.health = 3000;
+        second.specialDeath = 5;
+
+        second.takeDamage(10000, Vector3.zero, mb.playerScripts[0]);
+        Assert.Equal(new[] { 3000f, 1500f }, new[] { first.maxHealth, first.health });
+        Assert.Equal(-100, second.AIState);
     }
 
     [Fact]

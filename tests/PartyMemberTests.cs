@@ -28,6 +28,24 @@ public class PartyMemberTests
     }
 
     [Fact]
+    public void RogueSpendsItsStrikeBuffOnOneBlowAndSwingsOn()
+    {
+        var mb = BattleLayout.QuietBattle(new[] { 7 });
+        var vex = mb.playerScripts[0];
+        var foe = BattleLayout.Foe(mb, 0, new Vector3(2, 0, 0.6f));
+        foe.maxHealth = 100000;
+        foe.health = 100000;
+        vex.buffs[9] = 100;
+
+        BattleLayout.Drag(mb, vex.myTransform.position, foe.myTransform.position);
+        BattleLayout.Until(() => foe.health < foe.maxHealth);
+        Assert.Equal(0, vex.buffs[9]);
+        float afterStrike = foe.health;
+        BattleLayout.Until(() => foe.health < afterStrike);
+        Assert.Equal(2, vex.AIState);
+    }
+
+    [Fact]
     public void RangedHerosBoltFliesToItsTargetAndHurtsIt()
     {
         var mb = BattleLayout.QuietBattle(new[] { 3 });
