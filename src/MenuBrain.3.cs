@@ -297,6 +297,9 @@ public partial class MenuBrain : MonoBehaviour {
 	 		for (int x = 0; x < mapJunk.Length; x++) {
 	 			if (mapJunk[x] != null)
 	 				Destroy(mapJunk[x].gameObject);
+	 			// Destroy takes effect at the end of the frame, so the slot is freed now for the
+	 			// sticks built below.
+	 			mapJunk[x] = null;
 	 		}
 	 		 mapNameText.text = DB.levelDB[currentMap].mapName;
 	 		 for(int x = 0; x < DB.levelDB[currentMap].whichLevel.Length; x++){

@@ -477,19 +477,20 @@ public partial class MenuBrain : MonoBehaviour
 												}
 										}
 								}
-						} else {
-								if(touchReleaseCheck == 0) {
-										touchState = 0;
-										// Items are swapped only when a drop target has been set.
-										if(whichSlotToDrop != -1) swapItems(pickedUpSlot, 0);
-												// avoidDoubleTap blocks building taps in mainInput
-												// for 0.28 s after a release.
-												avoidDoubleTap = true;
-												randomItemPickupSound();
-												yield return new WaitForSeconds(0.06f);
-												yield return new WaitForSeconds(0.22f);
-												avoidDoubleTap = false;
-								}
+						}
+				} else if(touchState != 0) {
+						// The first frame with no contact after a press is the release.
+						if(touchReleaseCheck == 0) {
+								touchState = 0;
+								// Items are swapped only when a drop target has been set.
+								if(whichSlotToDrop != -1) swapItems(pickedUpSlot, 0);
+										// avoidDoubleTap blocks building taps in mainInput
+										// for 0.28 s after a release.
+										avoidDoubleTap = true;
+										randomItemPickupSound();
+										yield return new WaitForSeconds(0.06f);
+										yield return new WaitForSeconds(0.22f);
+										avoidDoubleTap = false;
 						}
 				}
 		}
@@ -497,11 +498,12 @@ public partial class MenuBrain : MonoBehaviour
 		/// <summary>
 		/// merchantArrows 0–3 belong to party positions 0–3 for a better item, and 4–7 for a worse
 		/// one. gear[0] is the weapon and gear[1] the armor. Equal power moves no arrow. usableBy
-		/// is indexed by class minus 1, so classes start at 1.
+		/// is indexed by class minus 1, so classes start at 1. whichItem 99999 means no item and
+		/// moves no arrow.
 		/// </summary>
 		public virtual void updateEquipArrows(int whichItem) {
 				for(int i = 0; i < 4; i++) {
-						if(DB.party[i] != -1) {
+						if(DB.party[i] != -1 && whichItem != 99999) {
 								if(!DB.itemDB[whichItem].usableBy[(int)DB.partyDB[DB.party[i]].characterClass - 1])
 										continue;
 								// With no armor worn (gear[1] == -1), any usable armor counts as
@@ -779,7 +781,7 @@ public partial class MenuBrain : MonoBehaviour
 												tempTransform = tempHit.transform;
 												for(int i = 0; i < 28; i++) {
 														if(tempTransform == inventoryIcons2[i].transform) {
-																if(tempRenderer.material.color.a == 0.6f) {
+																if(inventoryIcons2[i].material.color.a == 0.6f) {
 																		sounds[0].Play();
 																		//place confirmation window above selected item
 																		if(pickedUpSlot != -1) returnItemToRestingPosition(pickedUpSlot);
@@ -843,9 +845,9 @@ public partial class MenuBrain : MonoBehaviour
 												}
 										}
 								}
-						} else {
-								if(touchReleaseCheck == 0) touchState = 0;
 						}
+				} else {
+						if(touchReleaseCheck == 0) touchState = 0;
 				}
 		}
 		
@@ -898,7 +900,7 @@ public partial class MenuBrain : MonoBehaviour
 																		// If both members have skill1 unlocked, their skill1
 																		// positions are swapped. Otherwise their skill2
 																		// positions are swapped.
-																		if(i != selectedPlayer && DB.partyDB[DB.party[i]].skill1TimesUnlocked > 0 && DB.partyDB[DB.party[selectedPlayer]].skill1TimesUnlocked > 0) {
+																		if(i != selectedPlayer && DB.party[i] != -1 && DB.partyDB[DB.party[i]].skill1TimesUnlocked > 0 && DB.partyDB[DB.party[selectedPlayer]].skill1TimesUnlocked > 0) {
 																				float oldX = DB.partyDB[DB.party[i]].skill1X;
 																				float oldY = DB.partyDB[DB.party[i]].skill1Y;
 																				DB.partyDB[DB.party[i]].skill1X = DB.partyDB[DB.party[selectedPlayer]].skill1X;
@@ -918,7 +920,7 @@ public partial class MenuBrain : MonoBehaviour
 																				redSquares[i].position = portraitButtons[i].position;
 																				redSquares[i].position = new Vector3(redSquares[i].position.x, redSquares[i].position.y, redSquares[i].position.z - 2);
 																				selectedPlayer = i;
-																		} else if(i != selectedPlayer) {
+																		} else if(i != selectedPlayer && DB.party[i] != -1) {
 																				float oldX = DB.partyDB[DB.party[i]].skill2X;
 																				float oldY = DB.partyDB[DB.party[i]].skill2Y;
 																				DB.partyDB[DB.party[i]].skill2X = DB.partyDB[DB.party[selectedPlayer]].skill2X;
@@ -964,9 +966,9 @@ public partial class MenuBrain : MonoBehaviour
 												}
 										}
 								}
-						} else {
-								if(touchReleaseCheck == 0) touchState = 0;
 						}
+				} else {
+						if(touchReleaseCheck == 0) touchState = 0;
 				}
 		}
 
@@ -1018,7 +1020,7 @@ public partial class MenuBrain : MonoBehaviour
 																		powerIcon2.material.color = new Color(0.15f, 0.8f, 0.15f);
 																}
 														} else {
-																tempValue = DB.partyDB[DB.optionsTables[6]].gear[pickedUpSlot];
+																tempValue = DB.partyDB[DB.optionsTables[6]].gear[0];
 																if(DB.itemDB[tempValue].upgradeModulo == 0) {
 																		defenseIcon2.material.color = new Color(1, 0, 0);
 																		powerIcon2.material.color = new Color(1, 0, 0);
@@ -1042,7 +1044,7 @@ public partial class MenuBrain : MonoBehaviour
 																		powerIcon2.material.color = new Color(0.15f, 0.8f, 0.15f);
 																}
 														} else {
-																tempValue = DB.partyDB[DB.optionsTables[6]].gear[pickedUpSlot];
+																tempValue = DB.partyDB[DB.optionsTables[6]].gear[1];
 																if(DB.itemDB[tempValue].upgradeModulo == 0) {
 																		defenseIcon2.material.color = new Color(1, 0, 0);
 																		powerIcon2.material.color = new Color(1, 0, 0);
@@ -1058,12 +1060,12 @@ public partial class MenuBrain : MonoBehaviour
 												}
 										}
 								}
-   						} else {
-   								if(touchReleaseCheck == 0)  {
-   										touchState = 0;
-   										// Each release leaves pickedUpSlot at 4.
-   										pickedUpSlot = 4;
-   								}
+   						}
+   				} else {
+   						if(touchReleaseCheck == 0)  {
+   								touchState = 0;
+   								// Each release leaves pickedUpSlot at 4.
+   								pickedUpSlot = 4;
    						}
    				}
 		}
@@ -1130,14 +1132,14 @@ public partial class MenuBrain : MonoBehaviour
 																activeMenu = 0;
 																
 																mapAnim.Play("refresh");
-																mapAnim.Play("reverse");
+																mapAnim.PlayQueued("reverse");
 														}
 												}
 										}
 								}
-						} else {
-								if(touchReleaseCheck == 0) touchState = 0;
 						}
+				} else {
+						if(touchReleaseCheck == 0) touchState = 0;
 				}
 				yield break;
 		}
@@ -1206,9 +1208,9 @@ public partial class MenuBrain : MonoBehaviour
 												}
 										}
 								}
-						} else {
-								if(touchReleaseCheck == 0) touchState = 0;
 						}
+				} else {
+						if(touchReleaseCheck == 0) touchState = 0;
 				}
 				yield break;
 		}
@@ -1439,10 +1441,13 @@ public partial class MenuBrain : MonoBehaviour
 		}
 
 		/// <summary>
-		/// Redraws a member's skill icon (which 0 or 1) from the ability it holds.
+		/// Redraws a member's skill icon (which 0 or 1) from the ability it holds, read from the
+		/// power table as the battle reads it (slot 1 ability - 1, slot 2 ability + 1). An empty
+		/// slot (ability 0) keeps its icon.
 		/// </summary>
 		public virtual void swapSkillStuff(int member, int other, int which) {
-				skillIcons[member * 2 + which].material.mainTexture = (Texture)Resources.Load(DB.powerDB[DB.partyDB[DB.party[member]].characterClass - 1].whichPower[DB.partyDB[DB.party[member]].abilities[which + 1] - 1].icon);
+				int ability = DB.partyDB[DB.party[member]].abilities[which + 1];
+				if(ability != 0) skillIcons[member * 2 + which].material.mainTexture = (Texture)Resources.Load(DB.powerDB[DB.partyDB[DB.party[member]].characterClass - 1].whichPower[which == 0 ? ability - 1 : ability + 1].icon);
 		}
 
 		/// <summary>

@@ -151,7 +151,15 @@ namespace UnityEngine
 		public void Stop() { foreach (AnimationState s in states) s.Stop(); }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 
-		internal void Advance(float dt) { foreach (AnimationState s in states) s.Advance(dt); }
+		// Plays name once every state now playing has ended.
+		string queued;
+		public void PlayQueued(string name) { queued = name; }
+
+		internal void Advance(float dt)
+		{
+			foreach (AnimationState s in states) s.Advance(dt);
+			if (queued != null && !isPlaying) { Play(queued); queued = null; }
+		}
 
 		internal override void Cloned()
 		{

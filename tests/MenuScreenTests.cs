@@ -355,4 +355,17 @@ public class MenuScreenTests
 		Host.Seconds(0.8f);
 		Assert.Equal("Greenvale", b.mapNameText.text);
 	}
+
+	[Fact]
+	public void MapOpenedAgainKeepsTrackOfEveryStickItBuilds()
+	{
+		MenuLayout m = Town(db => db.currentMap = 3);
+		MenuBrain b = m.Brain;
+		Open(m, "battle");
+		m.Tap("exitmap");
+		Host.Seconds(0.3f);
+		Open(m, "battle");
+		// Dark Keep's ten halls each hang on a stick, all cleared on the next build.
+		Assert.Equal(10, Array.FindAll(b.mapJunk, stick => stick).Length);
+	}
 }
