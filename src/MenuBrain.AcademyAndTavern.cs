@@ -3,11 +3,11 @@ using System.Collections;
 
 public partial class MenuBrain : MonoBehaviour {
 /// <summary>
-/// Handles one frame of input for the character sheet page: returning to the main menu, choosing a
-/// party member, and picking skills. A touch acts only on the frame its state goes from 0 to -1.
+/// Handles one frame of input for the academy page (activeMenu 3): returning to the main menu,
+/// choosing a party member, and picking skills. A touch acts only on the frame its state goes from 0 to -1.
 /// Later frames do nothing until release sets touchState back to 0.
 /// </summary>
-public  IEnumerator  Page1Process (){
+public  IEnumerator  AcademyTouchControls (){
 		touchReleaseCheck = 0;
 		totalTouches = Mathf.Clamp( Input.touchCount, 0, 5 );
 		fakeTap = false;
@@ -156,10 +156,10 @@ public  IEnumerator  Page1Process (){
 		yield return null;
 	}
 	/// <summary>
-	/// Handles one frame of input for the recruit page. It uses the same press and release scheme
-	/// as Page1Process, and it also animates the gold counter.
+	/// Handles one frame of input for the tavern page (activeMenu 4). It uses the same press and
+	/// release scheme as AcademyTouchControls, and it also animates the gold counter.
 	/// </summary>
-	public  IEnumerator  Page2Process (){
+	public  IEnumerator  TavernTouchControls (){
 		touchReleaseCheck = 0;
 		totalTouches = Mathf.Clamp( Input.touchCount, 0, 5 );
 		fakeTap = false;

@@ -662,7 +662,7 @@ public partial class MenuBrain : MonoBehaviour
 
             // Steps the coroutine this is a compiled copy of.
             internal System.Collections.IEnumerator mk;
-            public override bool MoveNext() { if (mk == null) mk = mj.Page1Process(); return mk.MoveNext() && Yield(2, mk.Current as UnityEngine.WaitForSeconds); }
+            public override bool MoveNext() { if (mk == null) mk = mj.AcademyTouchControls(); return mk.MoveNext() && Yield(2, mk.Current as UnityEngine.WaitForSeconds); }
         }
     }
 }

@@ -335,8 +335,8 @@ public partial class MenuBrain : MonoBehaviour
 				if(activeMenu == 0) StartCoroutine(mainInput());
 				else if(activeMenu == 1) StartCoroutine(InventoryMenu());
 				else if(activeMenu == 2) StartCoroutine(new br(this).GetEnumerator());
-				else if(activeMenu == 3) StartCoroutine(Page1Process());
-				else if(activeMenu == 4) StartCoroutine(Page2Process());
+				else if(activeMenu == 3) StartCoroutine(AcademyTouchControls());
+				else if(activeMenu == 4) StartCoroutine(TavernTouchControls());
 				else if(activeMenu == 5) StartCoroutine(MapTouchControls());
 				else if(activeMenu == 6) StartCoroutine(SaveTouchControls());
 				else if(activeMenu == 7) introSequence();
