@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 
-using Boo.Lang.Runtime;
-
 public partial class MenuBrain : MonoBehaviour
 {
 	// Repeats loadExistingGame under a name the engine does not call, so it never runs by itself.
@@ -367,7 +365,7 @@ public partial class MenuBrain : MonoBehaviour
 			while (q < 10)
 			{
 				replacementString = replacementString + keyboard.text[q];
-				q = checked(q + 1);
+				q++;
 			}
 			keyboard.text = replacementString;
 		}

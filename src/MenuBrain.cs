@@ -334,7 +334,7 @@ public partial class MenuBrain : MonoBehaviour
 				// tempTransform.
 				if(activeMenu == 0) StartCoroutine(mainInput());
 				else if(activeMenu == 1) StartCoroutine(InventoryMenu());
-				else if(activeMenu == 2) StartCoroutine(new br(this).GetEnumerator());
+				else if(activeMenu == 2) StartCoroutine(new MerchantTouchControls(this).GetEnumerator());
 				else if(activeMenu == 3) StartCoroutine(AcademyTouchControls());
 				else if(activeMenu == 4) StartCoroutine(TavernTouchControls());
 				else if(activeMenu == 5) StartCoroutine(MapTouchControls());
