@@ -35,7 +35,7 @@ public partial class MenuBrain : MonoBehaviour
 		 // Fractional seconds are dropped by the int cast. Worked example: 3725 s gives min 62 and
 		 // hour 1, then seconds 5 and minutes 2, shown as "1:02:05". Hours are not zero-padded.
 		 timeInt = (int)PlayerPrefs.GetFloat("1timePlayed");
-		 timeInt = Mathf.RoundToInt((float)timeInt);
+		 timeInt = Mathf.RoundToInt(timeInt);
 		 min = timeInt/60;
 		 hour = min/60;
 		 timeInt = timeInt-min*60;
@@ -75,7 +75,7 @@ public partial class MenuBrain : MonoBehaviour
 			 name2Transform.localScale = new Vector3(0.082f,0.082f,0.082f);
 		 }
 		 timeInt = (int)PlayerPrefs.GetFloat("2timePlayed");
-		 timeInt = Mathf.RoundToInt((float)timeInt);
+		 timeInt = Mathf.RoundToInt(timeInt);
 		 min = timeInt/60;
 		 hour = min/60;
 		 timeInt = timeInt-min*60;
@@ -115,7 +115,7 @@ public partial class MenuBrain : MonoBehaviour
 			 name3Transform.localScale = new Vector3(0.082f,0.082f,0.082f);
 		 }
 		 timeInt = (int)PlayerPrefs.GetFloat("3timePlayed");
-		 timeInt = Mathf.RoundToInt((float)timeInt);
+		 timeInt = Mathf.RoundToInt(timeInt);
 		 min = timeInt/60;
 		 hour = min/60;
 		 timeInt = timeInt-min*60;

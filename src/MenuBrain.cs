@@ -301,15 +301,13 @@ public partial class MenuBrain : MonoBehaviour
 						BGMusic.Play();
 				else {
 					// Alpha 0.3 dims the toggle icon to show that the setting is off.
-					float o = 0.3f;
 					Color c = musicRenderer.material.color;
-					c.a = o;
+					c.a = 0.3f;
 					musicRenderer.material.color = c;
 				}
 				if(!DB.soundEnabled) {
-					float o = 0.3f;
 					Color c = soundRenderer.material.color;
-					c.a = o;
+					c.a = 0.3f;
 					soundRenderer.material.color = c;
 				}
 		}
@@ -504,7 +502,7 @@ public partial class MenuBrain : MonoBehaviour
 		public virtual void updateEquipArrows(int whichItem) {
 				for(int i = 0; i < 4; i++) {
 						if(DB.party[i] != -1 && whichItem != 99999) {
-								if(!DB.itemDB[whichItem].usableBy[(int)DB.partyDB[DB.party[i]].characterClass - 1])
+								if(!DB.itemDB[whichItem].usableBy[DB.partyDB[DB.party[i]].characterClass - 1])
 										continue;
 								// With no armor worn (gear[1] == -1), any usable armor counts as
 								// better. This is tested first, so the power comparisons below
