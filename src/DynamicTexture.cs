@@ -46,8 +46,4 @@ public class DynamicTexture
         // Removes only this component, so Awake does this work once per object.
         GameObject.Destroy(this);
     }
-
-    public virtual void Main()
-    {
-    }
 }

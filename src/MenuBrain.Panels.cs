@@ -295,8 +295,6 @@ public virtual void unlockPlayableCharacters () {
 	}
 }
 
-public virtual void Main () {}
-
 private static void SetPositionX (Transform target, float x) {
 	// position returns a copy, so the changed value has to be assigned back.
 	Vector3 pos = target.position;

@@ -48,10 +48,6 @@ public partial class PartyMember : MonoBehaviour {
 			return Random.Range(0, 100) > critChance ? 1 : 2;
 	}
 	
-	
-	public virtual void Main() { }
-	
-	
 	public virtual IEnumerator deathSequence () {
 		// Null slots and members at zero health count as dead; defeat starts only once, guarded by
 		// levelComplete.
