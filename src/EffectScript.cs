@@ -126,9 +126,8 @@ public class EffectScript : MonoBehaviour
             {
                 if (myTransform.localScale.x != myParent.localScale.x)
                 {
-                    var x = myParent.localScale.x;
                     var tempVector0 = myTransform.localScale;
-                    tempVector0.x = x;
+                    tempVector0.x = myParent.localScale.x;
                     myTransform.localScale = tempVector0;
                 }
             }
@@ -179,17 +178,15 @@ public class EffectScript : MonoBehaviour
             aimAssist.position = myTransform.position;
             aimAssist.rotation = Quaternion.FromToRotation(Vector3.right, tempVector);
             {
-                var g = 0;
                 var tempVector1 = aimAssist.localEulerAngles;
-                tempVector1.z = g;
+                tempVector1.z = 0;
                 aimAssist.localEulerAngles = tempVector1;
             }
 
             // The helper's yaw becomes the z rotation of lookAt, so the sprite points at the
             // parent on screen.
-            var x = aimAssist.localEulerAngles.y;
             var tempVector2 = lookAt.localEulerAngles;
-            tempVector2.z = x;
+            tempVector2.z = aimAssist.localEulerAngles.y;
             lookAt.localEulerAngles = tempVector2;
         }
 
@@ -219,9 +216,8 @@ public class EffectScript : MonoBehaviour
                 myBoss.myEffects[followupEffect].activate(myTransform.position, null);
             }
             {
-                var z = 50;
                 var tempVector3 = myTransform.position;
-                tempVector3.z = z;
+                tempVector3.z = 50;
                 myTransform.position = tempVector3;
             }
             enabled = false;
@@ -285,18 +281,16 @@ public class EffectScript : MonoBehaviour
         {
             if (myBoss)
             {
-                var a = myBoss.myTransform.localScale.x;
                 var tempVector0 = myTransform.localScale;
-                tempVector0.x = a;
+                tempVector0.x = myBoss.myTransform.localScale.x;
                 myTransform.localScale = tempVector0;
             }
             else if (myEnemyBoss)
             {
                 // Enemy-owned effects take the opposite sign of the owner's x scale, so the facing
                 // convention is inverted for enemies.
-                var g = -myEnemyBoss.myTransform.localScale.x;
                 var tempVector1 = myTransform.localScale;
-                tempVector1.x = g;
+                tempVector1.x = -myEnemyBoss.myTransform.localScale.x;
                 myTransform.localScale = tempVector1;
             }
         }
@@ -313,9 +307,8 @@ public class EffectScript : MonoBehaviour
         // Starts fully opaque in case a previous run faded it out.
         if (myRenderer)
         {
-            var x = 1f;
             var tempColor0 = myRenderer.material.color;
-            tempColor0.a = x;
+            tempColor0.a = 1f;
             myRenderer.material.color = tempColor0;
         }
     }
@@ -398,9 +391,8 @@ public class EffectScript : MonoBehaviour
         }
 
         {
-            var a = 50;
             var tempVector0 = myTransform.position;
-            tempVector0.z = a;
+            tempVector0.z = 50;
             myTransform.position = tempVector0;
         }
         enabled = false;
@@ -480,9 +472,8 @@ public class EffectScript : MonoBehaviour
         }
 
         {
-            var a = 50;
             var tempVector0 = myTransform.position;
-            tempVector0.z = a;
+            tempVector0.z = 50;
             myTransform.position = tempVector0;
         }
         enabled = false;
