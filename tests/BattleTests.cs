@@ -14,7 +14,7 @@ public class BattleTests
         return BattleLayout.Battle(db);
     }
 
-    // ---- the jobs ----
+    // ---- whole battles ----
 
     [Fact]
     public void SetupBuildsThePartyPoolsAndBarAndTheLayoutSetsTheField()

@@ -3,7 +3,7 @@ using Xunit;
 
 public class EnemyTests
 {
-    // ---- the jobs, in a battle run by MotherBrain ----
+    // ---- enemies in a battle run by MotherBrain ----
 
     [Fact]
     public void SpawnedEnemyPicksAHeroWalksToItsSlotAndHitsIt()
